@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace EvriNex.View
+{
+    public partial class ContextDictionary : ResourceDictionary
+    {
+    }
+}

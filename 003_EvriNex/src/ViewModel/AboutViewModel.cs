@@ -1,0 +1,9 @@
+namespace EvriNex.ViewModel
+{
+    class AboutViewModel
+    {
+        public AboutViewModel()
+        {
+        }
+    }
+}
