@@ -153,7 +153,9 @@ namespace BrariRel.Contents.Decode
         /// <param name="stream"></param>
         public void Read(Stream stream)
         {
+            RawStream = new MemoryStream();
             stream.CopyTo(RawStream);
+            RawStream.Position = 0;
             Length = RawStream.Length;
             ParsingFile();
         }
