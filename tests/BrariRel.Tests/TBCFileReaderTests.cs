@@ -53,6 +53,7 @@ namespace BrariRel.Tests
                 var answers = reader.GetAnswerData(1);
                 Assert.Equal(new Rect(5, 5, 50, 50), answers.Item1[1]);
                 Assert.Equal(new[] { 0, 1 }, answers.Item2[0]);
+                Assert.Empty(reader.GetAnswerData(0).Item1);
 
                 var durations = reader.GetDuration();
                 Assert.Equal(10 * 1152 * 1000.0 / 44100, durations[0].TotalMilliseconds, 0);

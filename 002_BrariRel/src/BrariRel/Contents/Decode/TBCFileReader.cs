@@ -488,9 +488,9 @@ namespace BrariRel.Contents.Decode
                 return null;
             }
             var fdata = sequenceList[num];
-            List<Rect> rectList = new List<Rect>(fdata.AnswerRects);
+            List<Rect> rectList = new List<Rect>(fdata.AnswerRects ?? new List<Rect>());
             List<IList<int>> grpList = new List<IList<int>>();
-            foreach (IList<int> item in fdata.AnswerGroups)
+            foreach (IList<int> item in fdata.AnswerGroups ?? new List<IList<int>>())
             {
                 List<int> outitem = new List<int>(item);
                 grpList.Add(outitem);
