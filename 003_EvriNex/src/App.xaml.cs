@@ -7,7 +7,6 @@ using System.Reflection;
 using EvriNex.Model;
 using BrariRel.Data;
 using BrariRel.Decode;
-using BrariRel.Encode;
 using System.Windows.Threading;
 using System.Globalization;
 using System.Configuration;

@@ -139,10 +139,21 @@ namespace EvriNex.View
 		public PlayerControl()
 		{
 			InitializeComponent();
+			// 固定のボタン画像
+			TopImg.Source = ToBitmap(Properties.Resources.tbp_top);
+			PrevImg.Source = ToBitmap(Properties.Resources.tbp_prev);
+			StopImg.Source = ToBitmap(Properties.Resources.tbp_stop);
+			NextImg.Source = ToBitmap(Properties.Resources.tbp_next);
+			SpeedImg.Source = ToBitmap(Properties.Resources.tbp_speed);
 			// Captured here because the constructor runs on the UI thread; the delayed retry in
 			// UserControl_Loaded needs this scheduler to get back onto it.
 			uiScheduler = TaskScheduler.FromCurrentSynchronizationContext();
 			delayflg = false;
+		}
+
+		private static ImageSource ToBitmap(System.Drawing.Bitmap bmp)
+		{
+			return Model.ImageExchanger.GetBitmap(bmp, System.Drawing.Imaging.ImageFormat.Png);
 		}
 
 		/// <summary>

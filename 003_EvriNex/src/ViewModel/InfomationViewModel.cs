@@ -152,9 +152,9 @@ namespace EvriNex.ViewModel
         }
 
         /// <summary>
-        /// ファイル情報 の読み込み処理（*.tbo）
+        /// ファイル情報 の読み込み処理（TBFileReader）
         /// </summary>
-        public void InfomationLoaded(BrariRelFileReader tbfile)
+        public void InfomationLoaded(TBFileReader tbfile)
         {
             // A null reader leaves every property at its current value.
             if (tbfile == null)
@@ -164,12 +164,12 @@ namespace EvriNex.ViewModel
 
             // 読み込み情報を元に各プロパティ値を設定
             //-------------------------------------------------
-            this.InfoTitle = Path.GetFileName(tbfile.ReadPath);
+            this.InfoTitle = Path.GetFileName(tbfile.FilePath);
             // The float cast avoids integer division. N2 uses the current culture with group
             // separators: in en-US, 1536 bytes gives "1.50 KB" and 2097152 gives "2,048.00 KB".
             this.InfoSize = ((float)tbfile.Length / 1024).ToString("N2") + " KB";
 
-            var array = tbfile.DurationTimes;
+            var array = tbfile.GetDuration();
             if (array == null)
             {
                 // Without durations, a localized text from resource key "pptnull" is shown.
@@ -191,7 +191,7 @@ namespace EvriNex.ViewModel
             for (int index = 0; index < tbfile.BlockCount; index++)
             {
                 // Block numbers are shown 1-based.
-                if (tbfile.CheckPauseBlock(index) == true)
+                if (tbfile.GetBlockCategory(index) == BlockCategory.Pause)
                 {
                     if (string.IsNullOrEmpty(text))
                     {
@@ -211,37 +211,35 @@ namespace EvriNex.ViewModel
             // pauses it gives just "7".
             this.InfoNumber = tbfile.BlockCount.ToString() + text;
             //-------------------------------------------------
-            if (tbfile.PasswordProtected == true)
+            if (tbfile.IsPassword == true)
             {
                 this.FuncPassVisible = Visibility.Visible;
             }
-            if (tbfile.ValidityPeriod == true)
+            if (tbfile.IsPeriod == true)
             {
                 this.FuncPeriodVisible = Visibility.Visible;
             }
-            if (tbfile.ChapterInformation == true)
+            if (tbfile.IsChapter == true)
             {
                 this.FuncChapVisible = Visibility.Visible;
             }
-            if (tbfile.MembersOnly == true)
+            if (tbfile.IsMemberOnly == true)
             {
                 this.FuncMemVisible = Visibility.Visible;
             }
-            if (tbfile.EndScreen == true)
+            if (tbfile.IsFinalScreen == true)
             {
                 this.FuncLastVisible = Visibility.Visible;
             }
-            // Reference data counts only when the flag is set and the data can actually be read
-            // back non-null.
-            if (tbfile.ReferencedData == true && tbfile.GetReferencedData() != null)
+            if (tbfile.IsReferURL == true)
             {
                 this.FuncReferVisible = Visibility.Visible;
             }
-            if (tbfile.SpeedPlayback == true)
+            if (tbfile.IsSpeedPlay == true)
             {
                 this.FuncSpeedVisible = Visibility.Visible;
             }
-            if (tbfile.LoopPlayback == true)
+            if (tbfile.IsLoopPlay == true)
             {
                 this.FuncPlayVisible = Visibility.Visible;
             }
@@ -258,7 +256,7 @@ namespace EvriNex.ViewModel
             }
             //-------------------------------------------------
             this.InfoTitle = Path.GetFileName(tbfile.FilePath);
-            // Same rules as the *.tbo overload, using the equivalent members of TBCFileReader.
+            // Same rules as the TBFileReader overload, using the equivalent members of TBCFileReader.
             this.InfoSize = ((float)tbfile.Length / 1024).ToString("N2") + " KB";
 
             var array = tbfile.GetDuration();
@@ -277,7 +275,7 @@ namespace EvriNex.ViewModel
             //---
             for (int index = 0; index < tbfile.BlockCount; index++)
             {
-                // Pause blocks are found by category here rather than by CheckPauseBlock.
+                // Pause blocks are found by category, as in the TBFileReader overload.
                 var cate = tbfile.GetBlockCategory(index);
                 if (cate == BrariRel.BlockCategory.Pause)
                 {

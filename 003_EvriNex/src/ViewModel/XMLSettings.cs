@@ -11,7 +11,7 @@ namespace EvriNex.ViewModel
         private XDocument xmlDoc;
 
         // ctor
-        public XmlSettings(tbpArgs args = null)
+        public XmlSettings(tbpArgs args = default(tbpArgs))
         {
             try
             {
