@@ -487,13 +487,9 @@ namespace EvriNex.ViewModel
         /// </summary>
         public void ShutDown()
         {
-            timer?.Stop();
-            ReleaseBlock();
-            reader?.Dispose();
-            reader = null;
-            player?.CloseMedia();
-            player?.Dispose();
-            if (settings == null) return;
+            if (player == null) return;
+            ShutDownReader();
+            player.Dispose();
             settings.SetSetting(SettingData.MAINELEM_PLAYER, SettingData.PLAYELEM_VOLUME, ((int)PlayVolume).ToString());
             settings.SettingsSave();
         }
@@ -705,8 +701,6 @@ namespace EvriNex.ViewModel
         /// </summary>
         private void ShutDownReader()
         {
-            timer.Stop();
-            player.CloseMedia();
             ReleaseBlock();
             reader?.Dispose();
             reader = null;
@@ -722,8 +716,6 @@ namespace EvriNex.ViewModel
         /// <param name="play">再生するか</param>
         private void LoadBlock(int num, int start, bool play)
         {
-            timer.Stop();
-            player.CloseMedia();
             ReleaseBlock();
             blockIndex = num;
             blockFinished = false;
@@ -731,7 +723,6 @@ namespace EvriNex.ViewModel
             var category = (FileCategory)reader.Category;
 
             // 背景(動画ファイルは MediaElement で表示する)
-            Size size;
             if ((category == FileCategory.Movie || category == FileCategory.TestMovie)
                 && tbpCommon.VIDEO_EXTENSIONS.Contains(Path.GetExtension(names.Background).ToLower()))
             {
@@ -748,20 +739,19 @@ namespace EvriNex.ViewModel
                     Source = new Uri(tempVideo)
                 };
                 BackImage = null;
-                size = reader.GetDisplaySize(num);
+                backSize = reader.GetDisplaySize(num);
+                FitBackground();
             }
             else
             {
                 using (var back = reader.GetBackgroundResource(num))
                 {
-                    BackImage = ImageExchanger.GetImageFileIgnoreDPI(back);
+                    SetBackground(ImageExchanger.GetImageFileIgnoreDPI(back));
                 }
-                size = new Size(BackImage.PixelWidth, BackImage.PixelHeight);
             }
-            backSize = size;
-            FitBackground();
 
-            // 描画レイヤー
+            // 描画レイヤー(背景のピクセルサイズ)
+            var size = backSize;
             if (!size.IsEmpty)
             {
                 solid = new DrawableBitmap((int)size.Width, (int)size.Height, 96);
@@ -809,7 +799,7 @@ namespace EvriNex.ViewModel
             watchOffset = start;
             pendingStart = start;
             playOnOpen = play;
-            if (start > 0) MoveTo(start);
+            if (start > 0) MoveTo(start, true);
             UpdateTime(start);
             if (useWatch)
             {
@@ -822,10 +812,12 @@ namespace EvriNex.ViewModel
         }
 
         /// <summary>
-        /// ブロックの表示を解放する
+        /// ブロックの再生を止めて表示を解放する
         /// </summary>
         private void ReleaseBlock()
         {
+            timer.Stop();
+            player.CloseMedia();
             watch.Reset();
             drawer = null;
             operater = null;
@@ -882,20 +874,20 @@ namespace EvriNex.ViewModel
                     return;
                 }
             }
-            if (drawer != null) drawer.DrawRangeMilli(solid, middle, cursor, lastDraw, pos);
-            lastDraw = pos;
-            operater?.OperationRangeMilli(BackScroller, media, pos, false);
+            MoveTo(pos, false);
             UpdateTime(pos);
         }
 
         /// <summary>
         /// 描画と制御を指定位置まで進める(戻る場合は先頭から描き直す)
         /// </summary>
-        private void MoveTo(int pos)
+        /// <param name="pos">ブロック内の位置(ミリ秒)</param>
+        /// <param name="isseek">シークの場合はtrue(再生状態は再現しない)</param>
+        private void MoveTo(int pos, bool isseek)
         {
             if (drawer != null) drawer.DrawRangeMilli(solid, middle, cursor, lastDraw, pos);
             lastDraw = pos;
-            operater?.OperationRangeMilli(BackScroller, media, pos, true);
+            operater?.OperationRangeMilli(BackScroller, media, pos, isseek);
         }
 
         /// <summary>
@@ -935,7 +927,6 @@ namespace EvriNex.ViewModel
         /// </summary>
         private void ShowFinalScreen()
         {
-            player.CloseMedia();
             ReleaseBlock();
             blockIndex = reader.BlockCount;
             ReferVisible = Visibility.Collapsed;
@@ -1088,7 +1079,7 @@ namespace EvriNex.ViewModel
             {
                 player.Position = TimeSpan.FromMilliseconds(offset);
             }
-            MoveTo(offset);
+            MoveTo(offset, true);
             UpdateTime(offset);
             if (play) timer.Start();
         }
@@ -1105,11 +1096,15 @@ namespace EvriNex.ViewModel
             return TimeText(ratio * SeekMaximum);
         }
 
+        /// <summary>
+        /// 時間表示(ブロックの開始時刻、ファイル全体での再生位置)
+        /// </summary>
         private void UpdateTime(double pos)
         {
-            double whole = reader == null || blockIndex >= reader.BlockCount ? 0 : blockStarts[blockIndex] + pos;
+            double whole = reader == null ? 0 : blockIndex >= reader.BlockCount ? SeekMaximum : blockStarts[blockIndex] + pos;
             SeekValue = whole;
-            CurrentTime = ConnectTime = TimeText(whole);
+            ConnectTime = TimeText(whole);
+            CurrentTime = TimeText(reader == null ? 0 : blockStarts[Math.Min(blockIndex, reader.BlockCount)]);
         }
         #endregion
 
