@@ -14,6 +14,7 @@ namespace BrariRel.Tests
         {
             var first = TestData.MakeBlock(0, "1", "Intro", "Docs", "", "", TestData.Mp3(10));
             var second = TestData.MakeBlock(1, "2", "", "", "10-20-110-70,5-5-50-50", "0-1,1", TestData.Mp3(20));
+            second.Sequence[6] = "5";
             return TestData.Tbc(0x03, "secret", "admin", "2026010120261231", new byte[] { 1, 2, 3 }, first, second);
         }
 
@@ -40,6 +41,9 @@ namespace BrariRel.Tests
                 Assert.Equal(new byte[] { 1, 2, 3 }, ((MemoryStream)reader.GetBackgroundResource(2)).ToArray());
                 Assert.Equal(BlockCategory.Pause, reader.GetBlockCategory(1));
                 Assert.Equal(new Size(800, 600), reader.GetDisplaySize(0));
+                Assert.Equal(5, reader.GetShowTime(1));
+                Assert.Null(reader.GetControlResource(1));
+                Assert.Null(reader.GetDrawingResource(1));
                 Assert.Equal("au1.mp3", reader.GetResourceName(1).Audio);
                 Assert.Equal(Tuple.Create("Docs", "http://lesson.example/0"), reader.GetLinkData(0));
 
