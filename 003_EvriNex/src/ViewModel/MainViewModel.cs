@@ -793,9 +793,11 @@ namespace EvriNex.ViewModel
             }
 
             BlockCounter = $"{num + 1} / {reader.BlockCount}";
+            CurrentTime = TimeText(blockStarts[num]);
 
             // 音声(表示時間のあるブロック、音声のないブロックは経過時間で進める)
-            useWatch = reader.GetShowTime(num) > 0 || reader.GetAudioData(num).Length == 0;
+            var audio = reader.GetAudioData(num);
+            useWatch = reader.GetShowTime(num) > 0 || audio.Length == 0;
             watchOffset = start;
             pendingStart = start;
             playOnOpen = play;
@@ -807,7 +809,7 @@ namespace EvriNex.ViewModel
             }
             else
             {
-                player.LoadMedia(reader.GetAudioResource(num), names.Audio);
+                player.LoadMedia(audio, names.Audio);
             }
         }
 
@@ -934,6 +936,7 @@ namespace EvriNex.ViewModel
             {
                 SetBackground(ImageExchanger.GetImageFileIgnoreDPI(final));
             }
+            CurrentTime = TimeText(SeekMaximum);
             UpdateTime(0);
             SetState(PlaybackState.Stop);
         }
@@ -1097,14 +1100,13 @@ namespace EvriNex.ViewModel
         }
 
         /// <summary>
-        /// 時間表示(ブロックの開始時刻、ファイル全体での再生位置)
+        /// 再生位置の表示(ファイル全体での位置)
         /// </summary>
         private void UpdateTime(double pos)
         {
-            double whole = reader == null ? 0 : blockIndex >= reader.BlockCount ? SeekMaximum : blockStarts[blockIndex] + pos;
+            double whole = blockIndex >= reader.BlockCount ? SeekMaximum : blockStarts[blockIndex] + pos;
             SeekValue = whole;
             ConnectTime = TimeText(whole);
-            CurrentTime = TimeText(reader == null ? 0 : blockStarts[Math.Min(blockIndex, reader.BlockCount)]);
         }
         #endregion
 
