@@ -34,6 +34,8 @@ namespace BrariRel.Tests
                 Assert.True(reader.IsSpeedPlay && reader.IsLoopPlay && reader.IsFinalScreen && reader.IsChapter);
                 Assert.Equal("secret", reader.GetPasswords());
                 Assert.Equal("admin", reader.GetAdminPasswords());
+                Assert.Equal("secret", reader.GetPasswords());
+                Assert.Equal("admin", reader.GetAdminPasswords());
                 Assert.Equal(Tuple.Create(new DateTime(2026, 1, 1), new DateTime(2026, 12, 31)), reader.GetViewablePeriod());
                 Assert.Equal("Intro", reader.GetChapter().Single().Name);
                 Assert.Equal(0, reader.GetChapter().Single().Number);

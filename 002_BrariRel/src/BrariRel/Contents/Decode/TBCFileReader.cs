@@ -221,7 +221,7 @@ namespace BrariRel.Contents.Decode
         {
             if (IsPassword)
             {
-                byte[] bytes = TBCCommons.ShiftData(passwordsData, false);
+                byte[] bytes = TBCCommons.ShiftData((byte[])passwordsData.Clone(), false);
                 Encoding encode = Encoding.ASCII;
                 return encode.GetString(bytes);
             }
@@ -236,7 +236,7 @@ namespace BrariRel.Contents.Decode
         {
             if (IsAdminPassword)
             {
-                byte[] bytes = TBCCommons.ShiftData(adminpasswordsData, false);
+                byte[] bytes = TBCCommons.ShiftData((byte[])adminpasswordsData.Clone(), false);
                 Encoding encode = Encoding.ASCII;
                 return encode.GetString(bytes);
             }
