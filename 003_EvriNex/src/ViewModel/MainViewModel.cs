@@ -734,6 +734,7 @@ namespace EvriNex.ViewModel
                     UnloadedBehavior = MediaState.Manual,
                     ScrubbingEnabled = true,
                     Stretch = Stretch.Fill,
+                    SpeedRatio = PlaySpeed,
                     Volume = PlayVolume / 100,
                     IsMuted = MuteONOFF,
                     Source = new Uri(tempVideo)
@@ -907,7 +908,6 @@ namespace EvriNex.ViewModel
             else if (reader.GetBlockCategory(blockIndex) == BlockCategory.Pause && !passPause)
             {
                 blockFinished = true;
-                media?.Pause();
                 SetState(PlaybackState.Pause);
             }
             else if (blockIndex + 1 < reader.BlockCount)
@@ -1011,7 +1011,6 @@ namespace EvriNex.ViewModel
         private void StartPlayback()
         {
             if (useWatch) watch.Start(); else player.Play();
-            if (media != null && operater != null && operater.LastPlayState == BCE_TYPE.VC_PLAY) media.Play();
             timer.Start();
             SetState(PlaybackState.Play);
         }
@@ -1020,7 +1019,6 @@ namespace EvriNex.ViewModel
         {
             timer.Stop();
             if (useWatch) watch.Stop(); else player.Pause();
-            media?.Pause();
             SetState(PlaybackState.Pause);
         }
 
@@ -1029,6 +1027,16 @@ namespace EvriNex.ViewModel
             state = newstate;
             PlayPauseImage = ToBitmap(state == PlaybackState.Play ? Properties.Resources.tbp_pause : Properties.Resources.tbp_play);
             UpdateStatus();
+            ApplyVideoState();
+        }
+
+        /// <summary>
+        /// 動画を再生状態に合わせる(再生中で記録が再生の場合は再生、それ以外は一時停止)
+        /// </summary>
+        private void ApplyVideoState()
+        {
+            if (media == null) return;
+            if (state == PlaybackState.Play && operater != null && operater.LastPlayState == BCE_TYPE.VC_PLAY) media.Play(); else media.Pause();
         }
 
         private void ApplySpeed()
@@ -1083,6 +1091,7 @@ namespace EvriNex.ViewModel
                 player.Position = TimeSpan.FromMilliseconds(offset);
             }
             MoveTo(offset, true);
+            ApplyVideoState();
             UpdateTime(offset);
             if (play) timer.Start();
         }
@@ -1204,8 +1213,9 @@ namespace EvriNex.ViewModel
                     if (SelectCaptureFolder()) CaptureResult(tbpWindowManager.WindowCapture(captureFolder, captureArea));
                     break;
                 case SettingData.CAP_RNG:
-                    // ウィンドウ全体を覆って範囲選択を受け付ける
+                    // ウィンドウ全体を覆って範囲選択を受け付ける(選択範囲はくり抜いて表示する)
                     captureGeometry = geometry;
+                    captureGeometry.GeometryCombineMode = GeometryCombineMode.Exclude;
                     captureGeometry.Geometry1 = new RectangleGeometry(new Rect(captureArea.Size));
                     break;
             }
@@ -1319,7 +1329,7 @@ namespace EvriNex.ViewModel
             if (all || kind == SettingData.COMP_SND) parts.Add(Tuple.Create(names.Audio, reader.GetAudioData(blockIndex)));
             try
             {
-                foreach (var part in parts)
+                foreach (var part in parts.Where(p => !string.IsNullOrEmpty(p.Item1)))
                     File.WriteAllBytes(Path.Combine(folder, Path.GetFileName(part.Item1)), part.Item2);
                 DialogMessenger.SendInformation(this, Detail("doutput", folder));
             }
