@@ -281,9 +281,7 @@ namespace EvriNex.ViewModel
 			{
 				try
 				{
-					// A missing key makes OpenSubKey return null, and the next GetValue throws
-					// NullReferenceException. That exception is caught below and reported as
-					// false.
+					// A missing key counts as not associated, so the elevated relaunch is offered.
 					if (ClassRoot_Check() == true && LocalMachine_Check() == true)
 					{
 						return true;
@@ -319,17 +317,17 @@ namespace EvriNex.ViewModel
 			{
 				using (RegistryKey TBP_ClassesKey = ClassesRootKey.OpenSubKey(@"EvriNex"))
 				{
-					if (TBP_ClassesKey.GetValue(null) == null)
+					if (TBP_ClassesKey?.GetValue(null) == null)
 						return false;
 
 					using (RegistryKey Default_IconKey = TBP_ClassesKey.OpenSubKey(@"DefaultIcon"))
 					{
-						if (Default_IconKey.GetValue(null) == null)
+						if (Default_IconKey?.GetValue(null) == null)
 							return false;
 					}
 					using (RegistryKey OpenKey = TBP_ClassesKey.OpenSubKey(@"Shell\Open\Command"))
 					{
-						if (OpenKey.GetValue(null) == null)
+						if (OpenKey?.GetValue(null) == null)
 							return false;
 					}
 				}
@@ -372,17 +370,17 @@ namespace EvriNex.ViewModel
 				{
 					using (RegistryKey RegisteredApplications = SoftwareKey.OpenSubKey(@"RegisteredApplications"))
 					{
-						if (RegisteredApplications.GetValue("EvriNex", null) == null)
+						if (RegisteredApplications?.GetValue("EvriNex", null) == null)
 							return false;
 					}
 
 					using (RegistryKey RALBEVIOKey = SoftwareKey.OpenSubKey(@"RALBEVIO\EvriNex"))
 					{
-						if (RALBEVIOKey.GetValue("LocalizedString", null) == null)
+						if (RALBEVIOKey?.GetValue("LocalizedString", null) == null)
 							return false;
 						using (RegistryKey CapabilitiesKey = RALBEVIOKey.OpenSubKey(@"Capabilities"))
 						{
-							if (CapabilitiesKey.GetValue("ApplicationDescription", null) == null)
+							if (CapabilitiesKey?.GetValue("ApplicationDescription", null) == null)
 								return false;
 
 							if (CapabilitiesKey.GetValue("ApplicationName", null) == null)
@@ -392,13 +390,13 @@ namespace EvriNex.ViewModel
 							{
 								foreach (string extension in FileCommons.TB_REGISTEXTENSIONS)
 								{
-									if (FileAssociations.GetValue(extension, null) == null)
+									if (FileAssociations?.GetValue(extension, null) == null)
 										return false;
 								}
 
 								foreach (string extension in TBCCommons.TBC_EXTENSIONS)
 								{
-									if (FileAssociations.GetValue(extension, null) == null)
+									if (FileAssociations?.GetValue(extension, null) == null)
 										return false;
 								}
 							}
