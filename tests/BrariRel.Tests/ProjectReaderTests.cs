@@ -24,7 +24,7 @@ namespace BrariRel.Tests
             Assert.Equal("Chapter 1", reader.DataCollection[0].ChapterName);
             Assert.Null(reader.DataCollection[0].AnswerRects);
             Assert.Equal(BlockCategory.Pause, reader.DataCollection[1].Type);
-            Assert.Equal(new Rect(10, 20, 110, 70), reader.DataCollection[1].AnswerRects[0]);
+            Assert.Equal(new Rect(10, 20, 100, 50), reader.DataCollection[1].AnswerRects[0]);
             Assert.Equal(new[] { 0, 1 }, reader.DataCollection[1].AnswerGroups[0]);
             Assert.Equal(Path.Combine(dir, "second.blk"), reader.GetBlockPath(1));
             Assert.Null(reader.GetBlockPath(2));

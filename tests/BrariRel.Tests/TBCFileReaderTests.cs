@@ -57,7 +57,7 @@ namespace BrariRel.Tests
                 Assert.Equal(unchecked((int)0xFFFF0000), pen.Color);
 
                 var answers = reader.GetAnswerData(1);
-                Assert.Equal(new Rect(5, 5, 50, 50), answers.Item1[1]);
+                Assert.Equal(new Rect(5, 5, 45, 45), answers.Item1[1]);
                 Assert.Equal(new[] { 0, 1 }, answers.Item2[0]);
                 Assert.Empty(reader.GetAnswerData(0).Item1);
 
@@ -79,6 +79,19 @@ namespace BrariRel.Tests
             Assert.Equal(fromBytes.BlockCount, fromStream.BlockCount);
             Assert.Equal(fromBytes.GetPasswords(), fromStream.GetPasswords());
             Assert.Equal(fromBytes.GetAudioData(1), fromStream.GetAudioData(1));
+        }
+
+        [Fact]
+        public void SerializesFramesBackToTheBytesTheyWereReadFrom()
+        {
+            var block = TestData.MakeBlock(0, "1", "", "", "", "", TestData.Mp3(1));
+            var control = new MemoryStream();
+            TBCFileReader.SerializeBCD(TBCFileReader.DeserializeBCD(block.Control)).CopyTo(control);
+            var drawing = new MemoryStream();
+            TBCFileReader.SerializePMD(TBCFileReader.DeserializePMD(block.Drawing)).CopyTo(drawing);
+
+            Assert.Equal(block.Control, control.ToArray());
+            Assert.Equal(block.Drawing, drawing.ToArray());
         }
 
         [Fact]

@@ -602,7 +602,7 @@ namespace BrariRel {
 				var rect = new RectangleF(Math.Min(from.X, to.X), Math.Min(from.Y, to.Y), Math.Abs(from.X - to.X), Math.Abs(from.Y - to.Y));
 				if (!rect.IsEmpty) {
 					var b = new SolidBrush(color);
-					this.backBuffGraphics.FillRectangle(b, rect);
+					(isDoubleBuffer ? this.doubleBuffGraphics : this.backBuffGraphics).FillRectangle(b, rect);
 					b.Dispose();
 
 					grPath.AddRectangle(rect);
@@ -732,7 +732,7 @@ namespace BrariRel {
 
 				if (!rect.Size.IsEmpty) {
 					var b = new SolidBrush(color);
-					backBuffGraphics.FillEllipse(b, rect);
+					(isDoubleBuffer ? doubleBuffGraphics : backBuffGraphics).FillEllipse(b, rect);
 					b.Dispose();
 
 					grPath.AddEllipse(rect);
@@ -744,12 +744,6 @@ namespace BrariRel {
 					}
 
 					var rectTmp = grPath.GetBounds(null, pen);
-					// When the outline reaches past the left or top edge, this returns with no
-					// dirty rect added. It unlocks here because the return skips the final Unlock.
-					if (rectTmp.X < 0 || rectTmp.Y < 0) {
-						DrawingBitmap.Unlock();
-						return;
-					}
 					var rectUpdate = CalcUpdateRect(rectTmp);
 					if (rectUpdate.HasArea) {
 						DrawingBitmap.AddDirtyRect(rectUpdate);
@@ -775,8 +769,9 @@ namespace BrariRel {
 				backBuffGraphics.DrawImage(image, local.X, local.Y);
 			}
 			// Marks from the image position to the far corner of the bitmap, not just the image
-			// size. At (100,50) on 800×600 this gives (100,50,700,550).
-			var rectUpdate = new Int32Rect(Math.Max(local.X, 0), Math.Max(local.Y, 0), BitmapSize.Width - local.X, BitmapSize.Height - local.Y);
+			// size. At (100,50) on 800×600 this gives (100,50,700,550); at (-10,50) it gives
+			// (0,50,800,550).
+			var rectUpdate = new Int32Rect(Math.Max(local.X, 0), Math.Max(local.Y, 0), BitmapSize.Width - Math.Max(local.X, 0), BitmapSize.Height - Math.Max(local.Y, 0));
 			if (rectUpdate.HasArea) {
 				DrawingBitmap.AddDirtyRect(rectUpdate);
 			}
@@ -793,7 +788,8 @@ namespace BrariRel {
 			} else {
 				backBuffGraphics.DrawImage(image, local.X, local.Y, clip, System.Drawing.GraphicsUnit.Pixel);
 			}
-			var rectUpdate = new Int32Rect(Math.Max(local.X, 0), Math.Max(local.Y, 0), Math.Min(clip.Width, BitmapSize.Width - local.X), Math.Min(clip.Height, BitmapSize.Height - local.Y));
+			// The part of the clip that lies on the bitmap.
+			var rectUpdate = new Int32Rect(Math.Max(local.X, 0), Math.Max(local.Y, 0), Math.Min(local.X + clip.Width, BitmapSize.Width) - Math.Max(local.X, 0), Math.Min(local.Y + clip.Height, BitmapSize.Height) - Math.Max(local.Y, 0));
 			if (rectUpdate.HasArea) {
 				DrawingBitmap.AddDirtyRect(rectUpdate);
 			}
@@ -875,7 +871,7 @@ namespace BrariRel {
 			DrawingBitmap.Lock();
 			// Clipped like CalcUpdateRect. On an 800 px wide bitmap, x 780 and width 50 give width
 			// 20.
-			var rect = new Int32Rect(Math.Max(x, 0), Math.Max(y, 0), Math.Min(width, BitmapSize.Width - x), Math.Min(height, BitmapSize.Height - y));
+			var rect = new Int32Rect(Math.Max(x, 0), Math.Max(y, 0), Math.Min(x + width, BitmapSize.Width) - Math.Max(x, 0), Math.Min(y + height, BitmapSize.Height) - Math.Max(y, 0));
 			if (rect.HasArea) {
 				var _rect = new System.Drawing.Rectangle(rect.X, rect.Y, rect.Width, rect.Height);
 				if (isDoubleBuffer) {
@@ -910,7 +906,7 @@ namespace BrariRel {
 		}
 		public void ClearRectWritePixels(System.Drawing.Color color, int x, int y, int width, int height) {
 			DrawingBitmap.Lock();
-			var rect = new Int32Rect(Math.Max(x, 0), Math.Max(y, 0), Math.Min(width, BitmapSize.Width - x), Math.Min(height, BitmapSize.Height - y));
+			var rect = new Int32Rect(Math.Max(x, 0), Math.Max(y, 0), Math.Min(x + width, BitmapSize.Width) - Math.Max(x, 0), Math.Min(y + height, BitmapSize.Height) - Math.Max(y, 0));
 			if (rect.HasArea) {
 				var _rect = new System.Drawing.Rectangle(rect.X, rect.Y, rect.Width, rect.Height);
 				// The second buffer is cleared as well, or the next stroke's full copy would

@@ -127,8 +127,9 @@ namespace BrariRel.Contents.Decode
             if (rangeend <= 0)
                 return;
 
-            this.PrewriteIndex = rangeend;
             DrawRange(solid, middle, cursor, rangestart, rangeend);
+            // Set after drawing, so the next DrawRange starts after the frames drawn here.
+            this.PrewriteIndex = rangeend;
         }
 
         public void DrawRange(DrawableBitmap solid, DrawableBitmap middle, DrawableBitmap cursor, int start, int end)

@@ -863,8 +863,9 @@ namespace BrariRel.Contents.Decode
             foreach (string item in bnrys)
             {
                 string[] rarrys = item.Split('-');
-                rlist.Add(new Rect(double.Parse(rarrys[0]), double.Parse(rarrys[1]),
-                    double.Parse(rarrys[2]), double.Parse(rarrys[3])));
+                // 開始X-開始Y-終了X-終了Y
+                rlist.Add(new Rect(new Point(double.Parse(rarrys[0]), double.Parse(rarrys[1])),
+                    new Point(double.Parse(rarrys[2]), double.Parse(rarrys[3]))));
             }
             return rlist;
         }
@@ -922,7 +923,7 @@ namespace BrariRel.Contents.Decode
         internal static Stream SerializeBCD(IList<BackControlDataFrame> bcdlist)
         {
             MemoryStream bcdstream = new MemoryStream();
-            using (var bcdwrite = new BinaryWriter(bcdstream, Encoding.ASCII))
+            using (var bcdwrite = new BinaryWriter(bcdstream, Encoding.ASCII, true))
             {
                 foreach (BackControlDataFrame bcd in bcdlist)
                 {
@@ -934,6 +935,7 @@ namespace BrariRel.Contents.Decode
                     bcdwrite.Write(Reverse(BitConverter.GetBytes(bcd.PlayTime)));
                 }
             }
+            bcdstream.Position = 0;
             return bcdstream;
         }
 
@@ -959,7 +961,7 @@ namespace BrariRel.Contents.Decode
         internal static Stream SerializePMD(IList<PenMoveDataFrame> pmdlist)
         {
             MemoryStream pmdstream = new MemoryStream();
-            using (var pmdwrite = new BinaryWriter(pmdstream, Encoding.ASCII))
+            using (var pmdwrite = new BinaryWriter(pmdstream, Encoding.ASCII, true))
             {
                 foreach (PenMoveDataFrame pmd in pmdlist)
                 {
@@ -974,6 +976,7 @@ namespace BrariRel.Contents.Decode
                     pmdwrite.Write(pmd.State);
                 }
             }
+            pmdstream.Position = 0;
             return pmdstream;
         }
         #endregion

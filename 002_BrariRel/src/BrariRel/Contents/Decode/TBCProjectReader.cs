@@ -181,8 +181,8 @@ namespace BrariRel.Contents.Decode
                 var pos = rectstr.Split('-');
                 // Each entry needs four '-'-separated numbers, so values cannot be negative, and
                 // they are parsed with the current culture. "10-20-110-70,5-5-50-50" gives two
-                // rects.
-                rects.Add(new Rect(double.Parse(pos[0]), double.Parse(pos[1]), double.Parse(pos[2]), double.Parse(pos[3])));
+                // rects, from (10,20) to (110,70) and from (5,5) to (50,50).
+                rects.Add(new Rect(new Point(double.Parse(pos[0]), double.Parse(pos[1])), new Point(double.Parse(pos[2]), double.Parse(pos[3]))));
             }
             return rects;
         }

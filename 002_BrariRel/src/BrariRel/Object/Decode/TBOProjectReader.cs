@@ -115,7 +115,7 @@ namespace BrariRel.Object.Decode
             {
                 var tmp = new List<ProjectData>();
 
-                do
+                while (cSRead.EndOfStream == false)
                 {
                     var pdata = new ProjectData();
 
@@ -129,7 +129,7 @@ namespace BrariRel.Object.Decode
                     }
                     catch (FormatException) { break; }
 
-                } while (cSRead.EndOfStream == false);
+                }
 
                 return new ProjectFrame() { Count = tmp.Count, DataCollection = tmp };
             }
