@@ -10,6 +10,7 @@ namespace EvriNex.Tests
     /// <summary>
     /// 設定フォルダ(ApplicationData)をテストごとの一時フォルダにする
     /// </summary>
+    [Collection("ApplicationData")]
     public class XmlSettingsTests
     {
         private readonly string settingsFile;

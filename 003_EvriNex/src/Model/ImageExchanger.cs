@@ -104,10 +104,8 @@ namespace EvriNex.Model
                 case System.Drawing.Imaging.PixelFormat.Format32bppPArgb:
                     return PixelFormats.Pbgra32;
                 default:
-                    // Any other format is read as premultiplied 32-bit BGRA; where that needs more
-                    // bytes per row than the stride holds, Create throws and the caller falls
-                    // back.
-                    return PixelFormats.Pbgra32;
+                    // Any other format throws, so the caller falls back to the HBITMAP route.
+                    throw new NotSupportedException();
             }
         }
 
@@ -197,9 +195,9 @@ namespace EvriNex.Model
             // BitmapFrameで読み込んで、WriteableBitmapとして取得  
             var wrtImage = new WriteableBitmap(BitmapFrame.Create(stream));
             // 元の画像サイズの何分の一に切り取るか  
-            double t = Math.Max(wrtImage.PixelWidth / width, wrtImage.PixelHeight / height);
-            // Width and height must be positive. E.g. 1920x1080 into 640x480 gives t = max(3, 2) =
-            // 3 and decodes at 640x360. A t below 1 would enlarge, so the image then keeps its own
+            double t = Math.Max((double)wrtImage.PixelWidth / width, (double)wrtImage.PixelHeight / height);
+            // Width and height must be positive. E.g. 1920x1080 into 640x480 gives t = max(3, 2.25)
+            // = 3 and decodes at 640x360. A t below 1 would enlarge, so the image then keeps its own
             // size.
             if (t < 1) t = 1;
 

@@ -106,7 +106,7 @@ namespace EvriNex.Model
             var langPath = Path.Combine(appDir, "Language");
 
             return File.Exists(Path.Combine(langPath, cultureName + ".xaml"))
-                ? new FileStream(Path.Combine(langPath, $"{cultureName}.xaml"), FileMode.Open) : null;
+                ? new FileStream(Path.Combine(langPath, $"{cultureName}.xaml"), FileMode.Open, FileAccess.Read) : null;
         }
 
         internal static string GetLanguagePath(string cultureName)
@@ -137,11 +137,13 @@ namespace EvriNex.Model
 
             // 上書きしたい方のResourceDictionary（ここでは日本語用のResourseDictionary）を
             //﻿マージする
-            var lang = GetLanguage(culname);
-            if (lang != null)
+            using (var lang = GetLanguage(culname))
             {
-                var rd = (ResourceDictionary)XamlReader.Load(lang);
-                appresouces.MergedDictionaries.Add(rd);
+                if (lang != null)
+                {
+                    var rd = (ResourceDictionary)XamlReader.Load(lang);
+                    appresouces.MergedDictionaries.Add(rd);
+                }
             }
         }
 

@@ -146,7 +146,8 @@ namespace EvriNex.Model
             //現在のバージョンを取得する
             FileVersionInfo version = FileVersionInfo.GetVersionInfo(Path.Combine(App.ExePath, App.ExeFile));
             var nowVer = new Version(version.FileVersion);
-            var lat_ver = new Version(curVer);
+            // バージョンとして読めない応答は更新なし
+            if (!Version.TryParse(curVer, out var lat_ver)) { return false; }
 
             return nowVer < lat_ver;
         }
@@ -190,7 +191,7 @@ namespace EvriNex.Model
                 var lat_ver = new Version(curVer);
                 return nowVer < lat_ver;
             })
-            .ContinueWith(chk => { OnChecked(new CheckArgs(chk.Result, UpdateProgress)); }, uiScheduler);
+            .ContinueWith(chk => { OnChecked(chk.Exception == null ? new CheckArgs(chk.Result, UpdateProgress) : new CheckArgs(false, Progress.Request)); }, uiScheduler);
         }
 
         /// <summary>
@@ -241,6 +242,7 @@ namespace EvriNex.Model
         /// <param name="e">Event data</param>
         void WebClient_DownloadFileCompleted(object sender, AsyncCompletedEventArgs e)
         {
+            ((WebClient)sender).Dispose();
             SettingManager.PutAppRoming(UPDATE_LOG, tempPath);
 
             if (e.Cancelled || e.Error != null)

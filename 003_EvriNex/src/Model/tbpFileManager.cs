@@ -63,7 +63,7 @@ namespace EvriNex.Model
             var lines = new List<string>();
             try
             {
-                using (var fs = new FileStream(path, FileMode.Open))
+                using (var fs = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                 using (var sr = new StreamReader(fs, new System.Text.UTF8Encoding(false)))
                 {
                     while (!sr.EndOfStream)

@@ -11,8 +11,8 @@ namespace EvriNex.Model
 {
     public abstract class tbpUpData
     {
-        public const string UPCHECK_URL = "http://www.vendor.example/DL/TBP_Update/check.php";
-        public const string UPDOWN_URL  = "http://www.vendor.example/DL/TBP_Update/down.php";
+        public const string UPCHECK_URL = "https://www.vendor.example/DL/TBP_Update/check.php";
+        public const string UPDOWN_URL  = "https://www.vendor.example/DL/TBP_Update/down.php";
         public const string UPDATE_LOG  = "update.log";
     }
 
@@ -67,11 +67,13 @@ namespace EvriNex.Model
         {
             try
             {
-                ExWebClient     client  = new ExWebClient();
-                client.Timeout          = 5000;
-                // ５秒まで通信待ち
-                byte[]  binaryVersion = client.UploadValues(UPCHECK_URL, new NameValueCollection());
-                client.Dispose();
+                byte[]  binaryVersion;
+                using (ExWebClient client = new ExWebClient())
+                {
+                    client.Timeout          = 5000;
+                    // ５秒まで通信待ち
+                    binaryVersion = client.UploadValues(UPCHECK_URL, new NameValueCollection());
+                }
                 // アップデートあり判定
                 string now = Encoding.UTF8.GetString(binaryVersion);
                 FileVersionInfo info        = FileVersionInfo.GetVersionInfo(Application.ExecutablePath);
@@ -82,10 +84,10 @@ namespace EvriNex.Model
                     return true;
                 }
             }
-            catch (WebException ex)
+            catch (Exception ex)
             {
                 Console.WriteLine(ex.Message);
-                // 通信できなかった
+                // 通信できなかった、またはバージョンを読めなかった
                 return false;
             }
             return false;
@@ -98,9 +100,11 @@ namespace EvriNex.Model
         {
             try
             {
-                ExWebClient     client  = new ExWebClient();
-                byte[] binary   = client.UploadValues(UPDOWN_URL, new NameValueCollection());
-                client.Dispose();
+                byte[] binary;
+                using (ExWebClient client = new ExWebClient())
+                {
+                    binary = client.UploadValues(UPDOWN_URL, new NameValueCollection());
+                }
                 string  tempFilePath    = Path.GetTempFileName();
                 File.Delete(tempFilePath);
                 string  exeFilePath = Path.Combine(Path.GetDirectoryName(tempFilePath), Path.GetFileNameWithoutExtension(tempFilePath) + ".exe");

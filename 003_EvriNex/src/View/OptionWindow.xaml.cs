@@ -40,11 +40,13 @@ namespace EvriNex.View
             // The panel opens only if RegistryCheck returns true.
             if (viewmodel.RegistryCheck(Owner))
             {
-                Process p = new Process();
-                p.StartInfo = new ProcessStartInfo(
-                    Path.Combine(Environment.SystemDirectory, "control.exe"),
-                    "/name Microsoft.DefaultPrograms /page pageDefaultProgram");
-                p.Start();
+                using (Process p = new Process())
+                {
+                    p.StartInfo = new ProcessStartInfo(
+                        Path.Combine(Environment.SystemDirectory, "control.exe"),
+                        "/name Microsoft.DefaultPrograms /page pageDefaultProgram");
+                    p.Start();
+                }
             }
         }
 

@@ -489,9 +489,10 @@ namespace EvriNex.View
 		private void speedPopup_Closed(object sender, System.EventArgs e)
 		{
 			// Runs before the button's Click when a click outside closes the popup
-			// (StaysOpen=False). If the speed button holds capture at that moment, the same click
-			// would reopen the popup, so the flag makes the next Click swallow itself.
-			closedByButton = (Mouse.Captured == speedButton);
+			// (StaysOpen=False), before the button takes capture. If the pointer is on the speed
+			// button at that moment, the same click would reopen the popup, so the flag makes the
+			// next Click swallow itself.
+			closedByButton = new Rect(speedButton.RenderSize).Contains(Mouse.GetPosition(speedButton));
 		}
 
 		/// <summary>

@@ -130,8 +130,8 @@ namespace EvriNex.ViewModel
         private string _infotime = string.Empty;
         private string _infonumber = string.Empty;
         /// <summary>
-        /// Feature marks start Hidden, which keeps their layout space. The loaders only ever switch
-        /// them to Visible, so a mark already shown stays shown on a later load.
+        /// Feature marks start Hidden, which keeps their layout space. Each load hides them all
+        /// again before it shows the ones the file has.
         /// </summary>
         private Visibility _funcpassvisible = Visibility.Hidden;
         private Visibility _funcperiodvisible = Visibility.Hidden;
@@ -211,6 +211,9 @@ namespace EvriNex.ViewModel
             // pauses it gives just "7".
             this.InfoNumber = tbfile.BlockCount.ToString() + text;
             //-------------------------------------------------
+            // 前のファイルの機能表示を消してから、このファイルの機能を表示する
+            this.FuncPassVisible = this.FuncPeriodVisible = this.FuncChapVisible = this.FuncMemVisible = Visibility.Hidden;
+            this.FuncLastVisible = this.FuncReferVisible = this.FuncSpeedVisible = this.FuncPlayVisible = Visibility.Hidden;
             if (tbfile.IsPassword == true)
             {
                 this.FuncPassVisible = Visibility.Visible;
@@ -295,6 +298,9 @@ namespace EvriNex.ViewModel
             }
             this.InfoNumber = tbfile.BlockCount.ToString() + text;
             //-------------------------------------------------
+            // 前のファイルの機能表示を消してから、このファイルの機能を表示する
+            this.FuncPassVisible = this.FuncPeriodVisible = this.FuncChapVisible = this.FuncMemVisible = Visibility.Hidden;
+            this.FuncLastVisible = this.FuncReferVisible = this.FuncSpeedVisible = this.FuncPlayVisible = Visibility.Hidden;
             if (tbfile.IsPassword == true)
             {
                 this.FuncPassVisible = Visibility.Visible;
@@ -308,7 +314,7 @@ namespace EvriNex.ViewModel
                 this.FuncChapVisible = Visibility.Visible;
             }
             // This reader has no members-only or reference flags, so FuncMemVisible and
-            // FuncReferVisible are left as they were.
+            // FuncReferVisible stay hidden.
             if (tbfile.IsFinalScreen == true)
             {
                 this.FuncLastVisible = Visibility.Visible;

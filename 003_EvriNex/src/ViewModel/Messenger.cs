@@ -47,13 +47,13 @@ namespace EvriNex.ViewModel
             // registered type exactly.
             var actionInfos = list.Where(o => o.sender == sender && o.Type == message.GetType());
             //---
-            var actions = actionInfos.Select(o => o.action as Action<TMessage>);
+            var actions = actionInfos.Select(o => o.action);
             //---
             for (int i = 0; i < actions.Count(); i++)
             {
                 // Handlers run synchronously in registration order, so callers can read results
                 // they set right after Send.
-                actions.ElementAt(i).Invoke(message);
+                actions.ElementAt(i).DynamicInvoke(message);
             }
         }
     }

@@ -549,10 +549,11 @@ namespace EvriNex.ViewModel
 			startInfo.Arguments = "AdminOption";
 			try
 			{
-				Process p = Process.Start(startInfo);
-
-				if (waitExit)
-					p.WaitForExit();
+				using (Process p = Process.Start(startInfo))
+				{
+					if (waitExit)
+						p.WaitForExit();
+				}
 			}
 			catch (Win32Exception)
 			{

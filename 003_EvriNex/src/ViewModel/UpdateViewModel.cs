@@ -268,6 +268,7 @@ namespace EvriNex.ViewModel
         private void UpdateCleanup()
         {
             playerUpdate.Checked -= Update_Checked;
+            playerUpdate.Downloading -= Update_Downloading;
             playerUpdate.Downloaded -= Update_Downloaded;
         }
 

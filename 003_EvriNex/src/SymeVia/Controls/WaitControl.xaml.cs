@@ -81,8 +81,7 @@ namespace SymeVia.Controls
 
         private void OnWaitMessagePropertyChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
         {
-            // WaitMessage defaults to an empty string; a null set would throw here.
-            waitText.Text = e.NewValue.ToString();
+            waitText.Text = e.NewValue as string;
         }
 
         private void OnProgressPropertyChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)

@@ -185,12 +185,12 @@ namespace SymeVia.ViewModels
             try
             {
                 // Nothing is closed when no media is loaded, and the stream is still released by
-                // finally.
+                // finally. A loaded source without audio still has its polling loop ended below.
                 if (engineEX.IsDisposed)
                 {
                     return;
                 }
-                if (!engineEX.HasAudio())
+                if (!engineEX.HasAudio() && MediaSource == null)
                 {
                     return;
                 }
@@ -212,6 +212,8 @@ namespace SymeVia.ViewModels
 
         private void LoadMediaTask(Stream mediastream, string medianame)
         {
+            // A media still loaded is closed first, so its stream and polling loop end.
+            CloseMedia();
             isClose = false;
             isError = false;
             // The ByteStream is owned here and closed by MediaInit on close, error or dispose.
@@ -300,7 +302,7 @@ namespace SymeVia.ViewModels
             if (disposing)
             {
                 // Each step is wrapped so one failure does not stop the rest of the teardown.
-                try { MediaInit(); } catch (Exception) { }
+                try { CloseMedia(); } catch (Exception) { }
                 try { engineEX.Shutdown(); engineEX.Dispose(); } catch (Exception) { }
                 try { waitHandle.Close(); waitHandle.Dispose(); } catch (Exception) { }
                 MediaManager.Shutdown();
