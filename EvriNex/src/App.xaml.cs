@@ -172,8 +172,8 @@ namespace EvriNex
         /// <returns>true:正常</returns>
         private bool ArgsVerification(string[] args)
         {
-            foreach (var v0 in args) {
-                switch (v0) {
+            foreach (var arg in args) {
+                switch (arg) {
                     // AdminOption always returns false, so the app ends after reporting the
                     // association result.
                     case "AdminOption":
@@ -193,7 +193,7 @@ namespace EvriNex
                         // Arguments after ModeMedia are not examined.
                         return true;
                     default:
-                        if (BrariRelPackageDecomp(v0))
+                        if (BrariRelPackageDecomp(arg))
                         {
                             return false;
                         }

@@ -16,9 +16,9 @@ namespace EvriNex.Tests
         {
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Path.GetTempPath(), "evrinex-" + Guid.NewGuid().ToString("N")));
             var download = Path.GetTempFileName();
-            SettingManager.PutAppRoming(PlayerUpdate.UPDATE_LOG, download);
+            SettingManager.PutAppRoaming(PlayerUpdate.UPDATE_LOG, download);
 
-            using (new FileStream(SettingManager.GetAppRomingFile(PlayerUpdate.UPDATE_LOG), FileMode.Append))
+            using (new FileStream(SettingManager.GetAppRoamingFile(PlayerUpdate.UPDATE_LOG), FileMode.Append))
             {
                 PlayerUpdate.DeleteUpdateLog();
             }

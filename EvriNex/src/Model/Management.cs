@@ -33,7 +33,7 @@ namespace EvriNex.Model
                                     comp.Company, title.Title);
         }
 
-        internal static string GetAppRomingFolder()
+        internal static string GetAppRoamingFolder()
         {
             var asem = Assembly.GetExecutingAssembly();
             var title = asem.GetCustomAttribute(typeof(AssemblyTitleAttribute)) as AssemblyTitleAttribute;
@@ -55,28 +55,28 @@ namespace EvriNex.Model
             return Directory.Exists(local);
         }
 
-        internal static bool CreateAppRoming(out string roming)
+        internal static bool CreateAppRoaming(out string roaming)
         {
-            roming = GetAppRomingFolder();
-            return tbpFileManager.CreateDirectory(roming);
+            roaming = GetAppRoamingFolder();
+            return tbpFileManager.CreateDirectory(roaming);
         }
 
-        internal static bool CheckAppRoming(out string roming)
+        internal static bool CheckAppRoaming(out string roaming)
         {
-            roming = GetAppRomingFolder();
-            return Directory.Exists(roming);
+            roaming = GetAppRoamingFolder();
+            return Directory.Exists(roaming);
         }
 
-        public static string GetAppRomingFile(string filename)
+        public static string GetAppRoamingFile(string filename)
         {
-            if (!CheckAppRoming(out string roming)) { return null; }
-            var combpath = Path.Combine(roming, filename);
+            if (!CheckAppRoaming(out string roaming)) { return null; }
+            var combpath = Path.Combine(roaming, filename);
             return File.Exists(combpath) ? combpath : null;
         }
 
-        internal static bool DeleteAppRoming(string name)
+        internal static bool DeleteAppRoaming(string name)
         {
-            if (!CheckAppRoming(out string local)) { return true; }
+            if (!CheckAppRoaming(out string local)) { return true; }
             try
             {
                 var path = Path.Combine(local, name);
@@ -86,17 +86,17 @@ namespace EvriNex.Model
             catch (Exception) { return false; }
         }
 
-        internal static IEnumerable<string> GetAppRoming(string name)
+        internal static IEnumerable<string> GetAppRoaming(string name)
         {
-            if (!CheckAppRoming(out string roming)) { return null; }
-            var path = Path.Combine(roming, name);
+            if (!CheckAppRoaming(out string roaming)) { return null; }
+            var path = Path.Combine(roaming, name);
             return tbpFileManager.ReadLinesFile(path);
         }
 
-        internal static bool PutAppRoming(string name, params string[] content)
+        internal static bool PutAppRoaming(string name, params string[] content)
         {
-            if (!CreateAppRoming(out string roming)) { return false; }
-            var path = Path.Combine(roming, name);
+            if (!CreateAppRoaming(out string roaming)) { return false; }
+            var path = Path.Combine(roaming, name);
             return tbpFileManager.WriteLinesFile(path, content, true);
         }
 

@@ -160,14 +160,14 @@ namespace EvriNex.Model
         /// </summary>
         /// <param name="filename">設定項目名</param>
         /// <returns>読み込み結果</returns>
-        public static string RomingInput(string filename)
+        public static string RoamingInput(string filename)
         {
-            if (!SettingManager.CheckAppRoming(out string roming))
+            if (!SettingManager.CheckAppRoaming(out string roaming))
             {
-                tbpFileManager.CreateDirectory(roming);
+                tbpFileManager.CreateDirectory(roaming);
             }
 
-            var combpath = Path.Combine(roming, filename);
+            var combpath = Path.Combine(roaming, filename);
             return (File.Exists(combpath)) ? combpath : null;
         }
 
@@ -177,16 +177,16 @@ namespace EvriNex.Model
         /// <param name="filename">設定項目名</param>
         /// <param name="content">保存する設定内容</param>
         /// <returns>保存結果</returns>
-        public static bool RomingOutput(string filename, string content)
+        public static bool RoamingOutput(string filename, string content)
         {
-            if(!SettingManager.CheckAppRoming(out string roming))
+            if(!SettingManager.CheckAppRoaming(out string roaming))
             {
-                tbpFileManager.CreateDirectory(roming);
+                tbpFileManager.CreateDirectory(roaming);
             }
 
             try
             {
-                File.WriteAllText(Path.Combine(roming, filename), content + Environment.NewLine);
+                File.WriteAllText(Path.Combine(roaming, filename), content + Environment.NewLine);
                 return true;
             }
             catch (Exception) { return false; }
@@ -198,16 +198,16 @@ namespace EvriNex.Model
         /// <param name="filename">設定項目名</param>
         /// <param name="xDoc">保存するXML</param>
         /// <returns>保存結果</returns>
-        public static bool RomingOutput_XML(string filename, XDocument xDoc)
+        public static bool RoamingOutput_XML(string filename, XDocument xDoc)
         {
-            if (!SettingManager.CheckAppRoming(out string roming))
+            if (!SettingManager.CheckAppRoaming(out string roaming))
             {
-                tbpFileManager.CreateDirectory(roming);
+                tbpFileManager.CreateDirectory(roaming);
             }
 
             try
             {
-                var combpath = Path.Combine(roming, filename);
+                var combpath = Path.Combine(roaming, filename);
                 xDoc.Save(combpath);
                 return true;
             }

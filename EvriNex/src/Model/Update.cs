@@ -81,14 +81,14 @@ namespace EvriNex.Model
         /// </summary>
         public static void DeleteUpdateLog()
         {
-            var temppathes = SettingManager.GetAppRoming(UPDATE_LOG);
+            var temppathes = SettingManager.GetAppRoaming(UPDATE_LOG);
             if (temppathes == null) { return; }
             foreach (var path in temppathes)
             {
                 try { File.Delete(path); }
                 catch (Exception) { }
             }
-            SettingManager.DeleteAppRoming(UPDATE_LOG);
+            SettingManager.DeleteAppRoaming(UPDATE_LOG);
         }
 
         /// <summary>
@@ -243,7 +243,7 @@ namespace EvriNex.Model
         void WebClient_DownloadFileCompleted(object sender, AsyncCompletedEventArgs e)
         {
             ((WebClient)sender).Dispose();
-            SettingManager.PutAppRoming(UPDATE_LOG, tempPath);
+            SettingManager.PutAppRoaming(UPDATE_LOG, tempPath);
 
             if (e.Cancelled || e.Error != null)
             {

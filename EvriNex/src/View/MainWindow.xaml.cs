@@ -25,7 +25,7 @@ namespace EvriNex.View
         private XmlSettings Settings;
         private GraffitiControl Graffiti{get;set;}
         
-        public static readonly RoutedCommand ScreenCaptcha = new RoutedCommand();
+        public static readonly RoutedCommand ScreenCapture = new RoutedCommand();
         public static readonly RoutedCommand ControlView = new RoutedCommand();
         public static readonly RoutedCommand FullScreen = new RoutedCommand();
         public static readonly RoutedCommand MediaStop  = new RoutedCommand();
@@ -41,7 +41,7 @@ namespace EvriNex.View
         private static readonly double[] speedRates = new double[]{0.8,1.0,1.5,2.0, 2.5, 3.0,4.0};
         public static readonly RoutedCommand OptionScreen = new RoutedCommand();
         public static readonly RoutedCommand ScribbleMode = new RoutedCommand();
-        public static readonly RoutedCommand ComponentExtruct = new RoutedCommand();
+        public static readonly RoutedCommand ComponentExtract = new RoutedCommand();
         public static readonly RoutedCommand HomePage = new RoutedCommand();
         public static readonly RoutedCommand UpdateScreen = new RoutedCommand();
         public static readonly RoutedCommand AboutScreen = new RoutedCommand();
@@ -314,7 +314,7 @@ namespace EvriNex.View
         }
 
         // 拡張画面キャブチャ
-        private void ScreenCaptcha_Executed(object sender, ExecutedRoutedEventArgs e)
+        private void ScreenCapture_Executed(object sender, ExecutedRoutedEventArgs e)
         {
             var side = new Rect(this.Left, this.Top, this.ActualWidth, this.ActualHeight);
             // A maximized window's Left and Top do not describe its visible area, so the monitor
@@ -481,7 +481,7 @@ namespace EvriNex.View
             }
         }
         // 外部コンポーネント外部出力
-        private void ComponentExtruct_Executed(object sender, ExecutedRoutedEventArgs e)
+        private void ComponentExtract_Executed(object sender, ExecutedRoutedEventArgs e)
         {
             (this.vm as dynamic).ComponentOutput(((string)e.Parameter));
         }

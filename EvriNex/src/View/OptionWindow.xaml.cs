@@ -54,7 +54,7 @@ namespace EvriNex.View
         {
             // Only OK sets DialogResult true; other ways of closing discard the edits.
             if (DialogResult == true)
-                viewmodel.OptionSeve();
+                viewmodel.OptionSave();
         }
 
         private void okButton_Click(object sender, RoutedEventArgs e)

@@ -322,17 +322,17 @@ namespace EvriNex.View
 
 				// Throws (null reference) when the template is not yet applied or has no
 				// PART_Track; the catch below treats that as "too early" and schedules one retry.
-				var vpc =
+				var volumeThumb =
 					((volumeSlider.Template.FindName("PART_Track", volumeSlider) as Track).Thumb);
 				// Removing before adding keeps a single subscription if Loaded fires again, for
 				// example when the control is re-parented, so the handler never runs twice per
 				// enter.
-				vpc.MouseEnter -= Thumb_MouseEnter;//念のため削除
-				vpc.MouseEnter += Thumb_MouseEnter;
-				var stpc =
+				volumeThumb.MouseEnter -= Thumb_MouseEnter;//念のため削除
+				volumeThumb.MouseEnter += Thumb_MouseEnter;
+				var seekThumb =
 					(seekingSlider.Template.FindName("PART_Track", seekingSlider) as Track).Thumb;
-				stpc.MouseEnter -= Thumb_MouseEnter;//念のため削除
-				stpc.MouseEnter += Thumb_MouseEnter;
+				seekThumb.MouseEnter -= Thumb_MouseEnter;//念のため削除
+				seekThumb.MouseEnter += Thumb_MouseEnter;
 			}
 			catch (Exception)
 			{

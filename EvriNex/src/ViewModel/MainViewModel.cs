@@ -67,7 +67,7 @@ namespace EvriNex.ViewModel
         private DrawableBitmap middle;
         private DrawableBitmap cursor;
         private int lastDraw;
-        private TBCOperator operater;
+        private TBCOperator controlOperator;
         private MediaElement media;
         private string tempVideo;
 
@@ -624,7 +624,7 @@ namespace EvriNex.ViewModel
         public void FileOpen(string path)
         {
             if (path == null)
-                path = tbpFileManager.SelectFile(Resource("dopen"), TBCFileReader.GetFiler(), lastFolder);
+                path = tbpFileManager.SelectFile(Resource("dopen"), TBCFileReader.GetFilter(), lastFolder);
             if (string.IsNullOrEmpty(path)) return;
 
             var newreader = new TBCFileReader(path);
@@ -774,8 +774,8 @@ namespace EvriNex.ViewModel
             var bcd = reader.GetControlResource(num);
             if (bcd != null)
             {
-                operater = new TBCOperator(bcd);
-                operater.PreOperation(BackScroller, media);
+                controlOperator = new TBCOperator(bcd);
+                controlOperator.PreOperation(BackScroller, media);
             }
 
             // リンク(表示状態の変化で urlGrid を作り直す)
@@ -823,7 +823,7 @@ namespace EvriNex.ViewModel
             player.CloseMedia();
             watch.Reset();
             drawer = null;
-            operater = null;
+            controlOperator = null;
             AnswersList.Clear();
             solid?.Dispose();
             middle?.Dispose();
@@ -890,7 +890,7 @@ namespace EvriNex.ViewModel
         {
             if (drawer != null) drawer.DrawRangeMilli(solid, middle, cursor, lastDraw, pos);
             lastDraw = pos;
-            operater?.OperationRangeMilli(BackScroller, media, pos, isseek);
+            controlOperator?.OperationRangeMilli(BackScroller, media, pos, isseek);
         }
 
         /// <summary>
@@ -1036,7 +1036,7 @@ namespace EvriNex.ViewModel
         private void ApplyVideoState()
         {
             if (media == null) return;
-            if (state == PlaybackState.Play && operater != null && operater.LastPlayState == BCE_TYPE.VC_PLAY) media.Play(); else media.Pause();
+            if (state == PlaybackState.Play && controlOperator != null && controlOperator.LastPlayState == BCE_TYPE.VC_PLAY) media.Play(); else media.Pause();
         }
 
         private void ApplySpeed()

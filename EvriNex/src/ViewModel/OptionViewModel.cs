@@ -15,7 +15,7 @@ using EvriNex.Model;
 namespace EvriNex.ViewModel
 {
     /// <summary>
-    /// Option screen state. OptionLoad must run before OptionSeve, because saving writes through
+    /// Option screen state. OptionLoad must run before OptionSave, because saving writes through
     /// the XmlSettings instance that OptionLoad stores.
     /// </summary>
     class OptionViewModel : ViewModelBase
@@ -241,7 +241,7 @@ namespace EvriNex.ViewModel
 			Mouse05Index = Convert.ToInt32(tbp_settings.GetSetting("Mouse", "Side5Th", Mouse05Index.ToString()));
 		}
 
-		public void OptionSeve()
+		public void OptionSave()
 		{
 			// Section and key names must stay identical to those read in OptionLoad.
 			tbp_settings.SetSetting("Main", "Update", StartUpdate.ToString());

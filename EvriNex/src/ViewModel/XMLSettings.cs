@@ -62,7 +62,7 @@ namespace EvriNex.ViewModel
         public bool SettingsLoad(tbpArgs args)
         {
             // 読み込みファイル
-            string rfPath = SettingManager.GetAppRomingFile("settings.xml");
+            string rfPath = SettingManager.GetAppRoamingFile("settings.xml");
             if (string.IsNullOrEmpty(rfPath))
             {
                 // didn't load file
@@ -161,7 +161,7 @@ namespace EvriNex.ViewModel
             if (xmlDoc != null)
             {
                 // XMLで出力
-                tbpSettings.RomingOutput_XML("settings.xml", xmlDoc);
+                tbpSettings.RoamingOutput_XML("settings.xml", xmlDoc);
 
                 return true;
             }

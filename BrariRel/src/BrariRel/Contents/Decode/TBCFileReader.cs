@@ -180,7 +180,7 @@ namespace BrariRel.Contents.Decode
         /// ファイルダイアログのフィルタアイテムを取得します。
         /// </summary>
         /// <returns></returns>
-        public static string GetFiler()
+        public static string GetFilter()
         {
             string extentions = string.Empty;
             foreach (string extension in TBCCommons.TBC_EXTENSIONS)
@@ -859,13 +859,13 @@ namespace BrariRel.Contents.Decode
                 return null;
             }
             List<Rect> rlist = new List<Rect>();
-            string[] bnrys = areacsv.Split(',');
-            foreach (string item in bnrys)
+            string[] areas = areacsv.Split(',');
+            foreach (string item in areas)
             {
-                string[] rarrys = item.Split('-');
+                string[] coords = item.Split('-');
                 // 開始X-開始Y-終了X-終了Y
-                rlist.Add(new Rect(new Point(double.Parse(rarrys[0]), double.Parse(rarrys[1])),
-                    new Point(double.Parse(rarrys[2]), double.Parse(rarrys[3]))));
+                rlist.Add(new Rect(new Point(double.Parse(coords[0]), double.Parse(coords[1])),
+                    new Point(double.Parse(coords[2]), double.Parse(coords[3]))));
             }
             return rlist;
         }
@@ -878,11 +878,11 @@ namespace BrariRel.Contents.Decode
             }
 
             List<IList<int>> frames = new List<IList<int>>();
-            string[] barrys = bgrpcsv.Split(',');
-            foreach (string item in barrys)
+            string[] groups = bgrpcsv.Split(',');
+            foreach (string item in groups)
             {
-                string[] gbrys = item.Split('-');
-                frames.Add(gbrys.Select(blk => int.Parse(blk)).ToList());
+                string[] blocks = item.Split('-');
+                frames.Add(blocks.Select(blk => int.Parse(blk)).ToList());
             }
             return frames;
         }

@@ -56,7 +56,7 @@ namespace BrariRel.Contents.Decode
         /// <param name="bcdlist">Control Dataリスト</param>
         /// <param name="rectime">レコーディング時間(milliscends)</param>
         /// <returns>最後の再生位置</returns>
-        public static int GetFilalPosition(IList<BackControlDataFrame> bcdlist, int rectime)
+        public static int GetFinalPosition(IList<BackControlDataFrame> bcdlist, int rectime)
         {
             // A null or empty list gives position 0.
             if (bcdlist == null || bcdlist.Count == 0) { return 0; }
@@ -132,9 +132,9 @@ namespace BrariRel.Contents.Decode
         /// </summary>
         /// <param name="rectime">レコーディング時間(milliscends)</param>
         /// <returns>最後の再生位置</returns>
-        public int GetFilalPosition(int rectime)
+        public int GetFinalPosition(int rectime)
         {
-            return GetFilalPosition(BcdList, rectime);
+            return GetFinalPosition(BcdList, rectime);
         }
 
         /// <summary>
@@ -459,7 +459,7 @@ namespace BrariRel.Contents.Decode
 
             if (media != null)
             {
-                int pos = GetFilalPosition(bcdlist, rectime);
+                int pos = GetFinalPosition(bcdlist, rectime);
                 media.Position = TimeSpan.FromMilliseconds(pos);
 
                 // The Play, Pause or Stop call follows the last frame's own event. When that event

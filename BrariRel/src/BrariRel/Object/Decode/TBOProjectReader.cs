@@ -144,17 +144,17 @@ namespace BrariRel.Object.Decode
         {
             var tmp = new List<ProjectData>();
 
-            foreach (var itemOfmp25 in Directory.EnumerateFiles(projpath, $"*{TBCommons.TB_DEXTENSION}", SearchOption.TopDirectoryOnly))
+            foreach (var drawingFile in Directory.EnumerateFiles(projpath, $"*{TBCommons.TB_DEXTENSION}", SearchOption.TopDirectoryOnly))
             {
                 var pData = new ProjectData();
 
-                pData.DrawingName = Path.GetFileName(itemOfmp25);
+                pData.DrawingName = Path.GetFileName(drawingFile);
 
-                foreach (var itemOfmed in Directory.EnumerateFiles(projpath, $"{Path.GetFileNameWithoutExtension(itemOfmp25)}.*", SearchOption.TopDirectoryOnly))
+                foreach (var mediaFile in Directory.EnumerateFiles(projpath, $"{Path.GetFileNameWithoutExtension(drawingFile)}.*", SearchOption.TopDirectoryOnly))
                 {
-                    var ext = Path.GetExtension(itemOfmed);
-                    if (TBCommons.TB_IEXTENSIONS.Contains(ext)) pData.BackgroundName = Path.GetFileName(itemOfmed);
-                    else if (TBCommons.TB_AEXTENSIONS.Contains(ext)) pData.AudioName = Path.GetFileName(itemOfmed);
+                    var ext = Path.GetExtension(mediaFile);
+                    if (TBCommons.TB_IEXTENSIONS.Contains(ext)) pData.BackgroundName = Path.GetFileName(mediaFile);
+                    else if (TBCommons.TB_AEXTENSIONS.Contains(ext)) pData.AudioName = Path.GetFileName(mediaFile);
 
                     if (pData.IsCompleted()) break;
                 }
