@@ -82,7 +82,7 @@ namespace EvriNex.Model
                 if (freeze) bmpsrc.Freeze();
                 return bmpsrc;
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 // On any failure the bits are released first, then the HBITMAP route is tried, so
                 // a format Create rejects still converts.

@@ -61,9 +61,9 @@ namespace EvriNex.View
             };
             // A close action already supplied by the view model is kept; only a missing one is
             // filled in with closing this window.
-            if ((((vm as dynamic)).CloseAction == null))
+            if (vm.CloseAction == null)
             {
-                (((vm as dynamic)).CloseAction) = new Action(() =>
+                vm.CloseAction = new Action(() =>
                     {
                         this.Close();
                     });
@@ -137,7 +137,7 @@ namespace EvriNex.View
                     // View model settings are reloaded only when the dialog returns true; a
                     // cancelled dialog leaves them unchanged.
                     if (optionWindow.ShowDialog() == true)
-                        (vm as dynamic).SettingUpdate();
+                        vm.SettingUpdate();
                     break;
 
                 case WinMsgType.Passwords:
@@ -190,7 +190,7 @@ namespace EvriNex.View
                 SystemParameters.ResizeFrameHorizontalBorderHeight * 2 +
                 SystemParameters.CaptionHeight + this.menuBar.ActualHeight + controlBar.ActualHeight +
                 this.statusBar.ActualHeight;
-            (vm as dynamic).BackScroller = imgscroller;
+            vm.BackScroller = imgscroller;
             this.Graffiti = new GraffitiControl();
             this.graffitiCanvas.EraserShape = new RectangleStylusShape(32, 32);
 
@@ -201,13 +201,13 @@ namespace EvriNex.View
             // open must run after this line.
             this.Settings = new XmlSettings(arg);
 
-            (vm as dynamic).StartUp(Settings);
+            vm.StartUp(Settings);
 
             // A file is opened at startup only when the command line gave a path; an empty path
             // leaves the player idle.
             if (!string.IsNullOrEmpty(arg.StartupPath))
             {
-                (vm as dynamic).FileOpen(arg.StartupPath);
+                vm.FileOpen(arg.StartupPath);
             }
         }
 
@@ -231,7 +231,7 @@ namespace EvriNex.View
             {
                 string[] files = e.Data.GetData(DataFormats.FileDrop) as string[];
 
-                if ((this.vm as dynamic).DragFileCheck(files))
+                if (this.vm.DragFileCheck(files))
                     e.Effects = DragDropEffects.Copy;
                 else e.Effects = DragDropEffects.None;
             }
@@ -247,11 +247,11 @@ namespace EvriNex.View
         {
             // Only the first dropped file is opened; any others are ignored.
             string[] files = e.Data.GetData(DataFormats.FileDrop) as string[];
-            (this.vm as dynamic).FileOpen(files[0]);
+            this.vm.FileOpen(files[0]);
         }
         private void Window_PreviewKeyDown(object sender, KeyEventArgs e)
         {
-            (this.vm as dynamic).PreviewKeyDown(sender, e);
+            this.vm.PreviewKeyDown(sender, e);
         }
         /// <summary>
         /// The capture area is refreshed from the window bounds on every resize so a later capture
@@ -259,23 +259,23 @@ namespace EvriNex.View
         /// </summary>
         private void Window_SizeChanged(object sender, SizeChangedEventArgs e)
         {
-            (this.vm as dynamic).CaptureArea(new Rect(this.Left, this.Top, this.Width, this.Height));
-            (this.vm as dynamic).window_SizeChanged(sender, e);
+            this.vm.CaptureArea(new Rect(this.Left, this.Top, this.Width, this.Height));
+            this.vm.window_SizeChanged(sender, e);
         }
         private void Window_Closed(object sender, EventArgs e)
         {
-            (this.vm as dynamic).ShutDown();
+            this.vm.ShutDown();
         }
 
         // プレイグラウンド上での操作
         private void mainGrid_PreviewMouseDown(object sender, MouseButtonEventArgs e)
         {
-            (vm as dynamic).PlayGrid_DragEvent(sender, e);
+            vm.PlayGrid_DragEvent(sender, e);
             // The mouse event goes to the view model on press in a normal window but on release in
             // borderless mode, so each click is passed once in either mode.
             if (this.WindowStyle != WindowStyle.None)
             {
-                (vm as dynamic).PlayerGrid_MouseEvent(sender, e);
+                vm.PlayerGrid_MouseEvent(sender, e);
 
             }
         }
@@ -283,13 +283,13 @@ namespace EvriNex.View
         {
             if (this.WindowStyle == WindowStyle.None)
             {
-                (vm as dynamic).PlayerGrid_MouseEvent(sender, e);
+                vm.PlayerGrid_MouseEvent(sender, e);
             }
         }
         
         private void urlGrid_IsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
-            (this.vm as dynamic).ReferURL_IsVisibleChanged(sender);
+            this.vm.ReferURL_IsVisibleChanged(sender);
         }
 
         private void graffitiCanvas_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
@@ -300,7 +300,7 @@ namespace EvriNex.View
                 e.ChangedButton == MouseButton.Left &&
                 e.ClickCount == 2)
             {
-                (vm as dynamic).GraffitiCanvas_MouseEvent();
+                vm.GraffitiCanvas_MouseEvent();
             }
         }
 
@@ -310,7 +310,7 @@ namespace EvriNex.View
         // ツールバーのコマンド選択でファイルを開く
         private void OpenCommand_Executed(object sender, ExecutedRoutedEventArgs e)
         {
-            (this.vm as dynamic).FileOpen(null);
+            this.vm.FileOpen(null);
         }
 
         // 拡張画面キャブチャ
@@ -333,18 +333,18 @@ namespace EvriNex.View
                 }
                 side = new Rect(screen.X, screen.Y, screen.Width, screen.Height);
             }
-            (this.vm as dynamic).CaptureArea(side);
-            (this.vm as dynamic).ScreenCapture((e.Parameter as string), new Size(graffitiCanvas.ActualWidth, graffitiCanvas.ActualHeight), this.screenArea);
+            this.vm.CaptureArea(side);
+            this.vm.ScreenCapture((e.Parameter as string), new Size(graffitiCanvas.ActualWidth, graffitiCanvas.ActualHeight), this.screenArea);
         }
         // マウスキャプチャ通知
         private void CapturePath_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            if (((vm as dynamic).capPath_MouseLeftButtonDown(sender,e)))
+            if (vm.capPath_MouseLeftButtonDown(sender,e))
                 this.Cursor = System.Windows.Input.Cursors.Cross;
         }
     	private void CapturePath_MouseMove(object sender, MouseEventArgs e)
     	{
-            (vm as dynamic).capPath_MouseMove(sender, e);
+            vm.capPath_MouseMove(sender, e);
     	}
     	private void CapturePath_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
     	{
@@ -352,20 +352,20 @@ namespace EvriNex.View
             Point[] points;
             // A null result means no rectangle was completed, so no capture is taken. The two
             // points are converted from window to screen coordinates before capturing.
-            if ((points = (vm as dynamic).capPath_MouseLeftButtonUp(sender, e)) != null)
-                (vm as dynamic).RectangleCapture(this.PointToScreen(points[0]), this.PointToScreen(points[1]));
+            if ((points = vm.capPath_MouseLeftButtonUp(sender, e)) != null)
+                vm.RectangleCapture(this.PointToScreen(points[0]), this.PointToScreen(points[1]));
             // The selection geometry is cleared whether or not a capture happened, so the overlay
             // never stays drawn after the button is released.
             screenArea.Geometry1 = Geometry.Empty;
             screenArea.Geometry2 = Geometry.Empty;
-            (vm as dynamic).ResetCapture();
+            vm.ResetCapture();
     	}
         
         // ファイルのプロパティ表示
         private void PropertiesCommand_Executed(object sender, ExecutedRoutedEventArgs e)
         {            
             var hwndSource = PresentationSource.FromVisual(this) as HwndSource;
-            dynamic imgInfo = (vm as dynamic).FileProperty(hwndSource);
+            dynamic imgInfo = vm.FileProperty(hwndSource);
             if (imgInfo != null)
             {
                 InfomationWindow infomationWindow = new InfomationWindow(imgInfo);
@@ -384,11 +384,11 @@ namespace EvriNex.View
         // ウィンドウのコントロールバー表示状態を変更
         private void ControlView_Executed(object sender, ExecutedRoutedEventArgs e)
         {
-            (this.vm as dynamic).BarIsChecked(e.Parameter as string);
+            this.vm.BarIsChecked(e.Parameter as string);
         }
         private void FullScreen_Executed(object sender, ExecutedRoutedEventArgs e)
         {
-            (this.vm as dynamic).FullScreen();
+            this.vm.FullScreen();
             
         }
 
@@ -396,60 +396,60 @@ namespace EvriNex.View
         // 再生
         private void PlayCommand_Executed(object sender, ExecutedRoutedEventArgs e)
         {
-            (this.vm as dynamic).PlayPause();
+            this.vm.PlayPause();
         }
         // 停止
         private void StopCommand_Executed(object sender, ExecutedRoutedEventArgs e)
         {
-            (this.vm as dynamic).Stop();
+            this.vm.Stop();
         }
         // 前・次
         private void PreviousCommand_Executed(object sender, ExecutedRoutedEventArgs e)
         {
-            (this.vm as dynamic).PreviousBlock();            
+            this.vm.PreviousBlock();            
         }
         private void NextCommand_Executed(object sender, ExecutedRoutedEventArgs e)
         {
-            (this.vm as dynamic).NextBlock();
+            this.vm.NextBlock();
             
         }
         // 先頭に移動
         private void TopBlockCommand_Executed(object sender, ExecutedRoutedEventArgs e)
         {
-            (this.vm as dynamic).TopBlock();
+            this.vm.TopBlock();
         }
         // ループトグル
         private void LoopBlockCommand_Executed(object sender, ExecutedRoutedEventArgs e)
         {
-            (this.vm as dynamic).LoopBlockSwitch();
+            this.vm.LoopBlockSwitch();
         }
         // ミュート
         private void MuteCommand_Executed(object sender, ExecutedRoutedEventArgs e)
         {
-            (this.vm as dynamic).MuteONOFF = !(this.vm as dynamic).MuteONOFF;
+            this.vm.MuteONOFF = !this.vm.MuteONOFF;
         }
         // 再生スピード
         private void SpeedUpCommand_Executed(object sender, ExecutedRoutedEventArgs e)
         {
-            var sprate = (vm as dynamic).PlaySpeed;
+            var sprate = vm.PlaySpeed;
             // Takes the first rate strictly above the current one, so a speed between steps (for
             // example 1.2) moves to 1.5. At 4.0 nothing is found (-1) and the speed stays.
             var _index = Array.FindIndex(speedRates,sp => sp > sprate);
             if (_index >= 0)
-                (this.vm as dynamic).PlaySpeed = speedRates[_index];
+                this.vm.PlaySpeed = speedRates[_index];
         }
         private void SpeedDownCommand_Executed(object sender, ExecutedRoutedEventArgs e)
         {
-            var sprate = (vm as dynamic).PlaySpeed;
+            var sprate = vm.PlaySpeed;
             // Takes the last rate strictly below the current one, so 1.2 drops to 1.0. At 0.8 or
             // below nothing is found and the speed stays.
             var _index = Array.FindLastIndex(speedRates, sp => sp < sprate);
             if (_index >= 0)
-                (this.vm as dynamic).PlaySpeed = speedRates[_index];
+                this.vm.PlaySpeed = speedRates[_index];
         }
         private void SpeedNormalCommand_Executed(object sender, ExecutedRoutedEventArgs e)
         {
-            (this.vm as dynamic).PlaySpeed = 1.0;           
+            this.vm.PlaySpeed = 1.0;           
         }
 
         // 各種設定 表示
@@ -460,7 +460,7 @@ namespace EvriNex.View
                 Owner = this
             };
             if (optionWindow.ShowDialog() == true)
-                (vm as dynamic).SettingUpdate();
+                vm.SettingUpdate();
         }
         // 落書き モードの開始
         private void ScribbleMode_Executed(object sender, ExecutedRoutedEventArgs e)
@@ -469,25 +469,25 @@ namespace EvriNex.View
             // before the view model switches mode on, and removed after it switches mode off.
             if (this.mainGrid.Children.Contains(this.Graffiti))
             {
-                (this.vm as dynamic).ScribbleMode();
+                this.vm.ScribbleMode();
                 this.mainGrid.Children.Remove(this.Graffiti);
             }
             else
             {
                 Grid.SetColumn(this.Graffiti, 1);
                 this.mainGrid.Children.Add(this.Graffiti);
-                (this.vm as dynamic).ScribbleMode();
+                this.vm.ScribbleMode();
                 
             }
         }
         // 外部コンポーネント外部出力
         private void ComponentExtract_Executed(object sender, ExecutedRoutedEventArgs e)
         {
-            (this.vm as dynamic).ComponentOutput(((string)e.Parameter));
+            this.vm.ComponentOutput(((string)e.Parameter));
         }
         private void HelpCommand_Executed(object sender, ExecutedRoutedEventArgs e)
         {
-            (vm as dynamic).HelpShow();
+            vm.HelpShow();
         }
 
         private void CommandBinding_CanExecute(object sender, CanExecuteRoutedEventArgs e)

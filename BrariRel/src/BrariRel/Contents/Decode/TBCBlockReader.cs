@@ -128,7 +128,6 @@ namespace BrariRel.Contents.Decode
          // Each call rereads the whole file at BlockPath. It relies on the areas having been set
          // by Read or Expand for that same file.
          using (var ms = new MemoryStream(File.ReadAllBytes(BlockPath)))
-         using (BinaryReader br = new BinaryReader(ms, TBCCommons.TBC_ENCODE))
          {
             byte[] data = new byte[Background.Length];
 
@@ -148,7 +147,6 @@ namespace BrariRel.Contents.Decode
          if (Control.Length == 0) return null;
 
          using (var ms = new MemoryStream(File.ReadAllBytes(BlockPath)))
-         using (BinaryReader br = new BinaryReader(ms, TBCCommons.TBC_ENCODE))
          {
             byte[] data = new byte[Control.Length];
 
@@ -168,7 +166,6 @@ namespace BrariRel.Contents.Decode
          if (Drawing.Length == 0) return null;
 
          using (var ms = new MemoryStream(File.ReadAllBytes(BlockPath)))
-         using (BinaryReader br = new BinaryReader(ms, TBCCommons.TBC_ENCODE))
          {
             byte[] data = new byte[Drawing.Length];
 
@@ -199,7 +196,6 @@ namespace BrariRel.Contents.Decode
          if (Audio.Length == 0) return null;
 
          using (var ms = new MemoryStream(File.ReadAllBytes(BlockPath)))
-         using (BinaryReader br = new BinaryReader(ms, TBCCommons.TBC_ENCODE))
          {
             byte[] data = new byte[Audio.Length];
 
@@ -271,22 +267,22 @@ namespace BrariRel.Contents.Decode
             // seek straight to it.
             background.Position = ms.Position;
             // Reading the bytes advances the stream to the next length prefix.
-            var bgdata = br.ReadBytes(background.Length);
+            br.ReadBytes(background.Length);
 
             DataArea control = default(DataArea);
             control.Length = br.ReadInt32();
             control.Position = ms.Position;
-            var cntdata = br.ReadBytes(control.Length);
+            br.ReadBytes(control.Length);
 
             DataArea drawing = default(DataArea);
             drawing.Length = br.ReadInt32();
             drawing.Position = ms.Position;
-            var draw = br.ReadBytes(drawing.Length);
+            br.ReadBytes(drawing.Length);
 
             DataArea audio = default(DataArea);
             audio.Length = br.ReadInt32();
             audio.Position = ms.Position;
-            var adata = br.ReadBytes(audio.Length);
+            br.ReadBytes(audio.Length);
 
             info.Header = header;
             info.Background = background;
@@ -473,12 +469,12 @@ namespace BrariRel.Contents.Decode
                // BitConverter reads it in little-endian host order. Example: bytes 00 00 01 F4
                // give 500. Each record is 17 bytes (4+1+2+2+4+4). A short trailing record makes
                // BitConverter throw ArgumentException.
-               frame.RecordTime = (int)BitConverter.ToInt32(Reverse(br.ReadBytes(4)), 0);
-               frame.Event = (byte)br.ReadByte();
-               frame.Left = (ushort)BitConverter.ToUInt16(Reverse(br.ReadBytes(2)), 0);
-               frame.Top = (ushort)BitConverter.ToUInt16(Reverse(br.ReadBytes(2)), 0);
-               frame.Scale = (int)BitConverter.ToInt32(Reverse(br.ReadBytes(4)), 0);
-               frame.PlayTime = (int)BitConverter.ToInt32(Reverse(br.ReadBytes(4)), 0);
+               frame.RecordTime = BitConverter.ToInt32(Reverse(br.ReadBytes(4)), 0);
+               frame.Event = br.ReadByte();
+               frame.Left = BitConverter.ToUInt16(Reverse(br.ReadBytes(2)), 0);
+               frame.Top = BitConverter.ToUInt16(Reverse(br.ReadBytes(2)), 0);
+               frame.Scale = BitConverter.ToInt32(Reverse(br.ReadBytes(4)), 0);
+               frame.PlayTime = BitConverter.ToInt32(Reverse(br.ReadBytes(4)), 0);
 
                framedata.Add(frame);
             }

@@ -18,8 +18,6 @@ namespace BrariRel.Contents.Decode
 
         private Bitmap cursorImage;
 
-        private int lastPosition;
-
         #endregion
 
         #region Properties
@@ -268,7 +266,7 @@ namespace BrariRel.Contents.Decode
         private Rectangle GetCursorClip(PenMoveDataFrame data)
         {
             PC_TYPE ctype = (PC_TYPE)(byte)data.Cursor;
-            PF_TYPE otype = (PF_TYPE)(byte)data.Shape;
+            PF_TYPE otype = (PF_TYPE)data.Shape;
 
             switch (otype)
             {
@@ -319,10 +317,10 @@ namespace BrariRel.Contents.Decode
                             return System.Drawing.Rectangle.Empty;
                     }
                 case PF_TYPE.ExsmallEraser:
-                    Size esize = new Size((int)data.Width, (int)data.Height);
+                    Size esize = new Size(data.Width, data.Height);
                     return new Rectangle(GetCursorSizePoint(esize), esize);
                 case PF_TYPE.Eraser:
-                    Size esize2 = new Size((int)data.Width, (int)data.Height);
+                    Size esize2 = new Size(data.Width, data.Height);
                     Point epoint2 = GetCursorSizePoint(esize2);
                     switch (ctype)
                     {

@@ -222,8 +222,7 @@ namespace BrariRel.Contents.Decode
             if (IsPassword)
             {
                 byte[] bytes = TBCCommons.ShiftData((byte[])passwordsData.Clone(), false);
-                Encoding encode = Encoding.ASCII;
-                return encode.GetString(bytes);
+                return Encoding.ASCII.GetString(bytes);
             }
             return string.Empty;
         }
@@ -237,8 +236,7 @@ namespace BrariRel.Contents.Decode
             if (IsAdminPassword)
             {
                 byte[] bytes = TBCCommons.ShiftData((byte[])adminpasswordsData.Clone(), false);
-                Encoding encode = Encoding.ASCII;
-                return encode.GetString(bytes);
+                return Encoding.ASCII.GetString(bytes);
             }
             return string.Empty;
         }
