@@ -176,7 +176,7 @@ namespace EvriNex
                 switch (arg) {
                     // AdminOption always returns false, so the app ends after reporting the
                     // association result.
-                    case "AdminOption":
+                    case SettingData.AdminOption:
                         var opvm = new OptionViewModel();
                         //引数オプションCheck：関連付け
                         if (opvm.RegistryCheck(null))
@@ -188,7 +188,7 @@ namespace EvriNex
                             tbpMessage.ShowError(Application.Current.TryFindResource("dassociateng") as string, "");
                         }
                         return false;
-                    case "ModeMedia":
+                    case SettingData.MediaMode:
                         MediaMode = true;
                         // Arguments after ModeMedia are not examined.
                         return true;

@@ -103,7 +103,7 @@ namespace EvriNex.Model
         internal static Stream GetLanguage(string cultureName)
         {
             var appDir = App.ExePath;
-            var langPath = Path.Combine(appDir, "Language");
+            var langPath = Path.Combine(appDir, SettngCommons.LANGPATH);
 
             return File.Exists(Path.Combine(langPath, cultureName + ".xaml"))
                 ? new FileStream(Path.Combine(langPath, $"{cultureName}.xaml"), FileMode.Open, FileAccess.Read) : null;
@@ -112,7 +112,7 @@ namespace EvriNex.Model
         internal static string GetLanguagePath(string cultureName)
         {
             var appDir = App.ExePath;
-            var langPath = Path.Combine(appDir, "Language");
+            var langPath = Path.Combine(appDir, SettngCommons.LANGPATH);
 
             return File.Exists(Path.Combine(langPath, cultureName + ".xaml"))
                 ? Path.Combine(langPath, $"{cultureName}.xaml") : null;
@@ -121,7 +121,7 @@ namespace EvriNex.Model
         internal static string[] GetLanguageList()
         {
             var appdir = App.ExePath;
-            var langPath = Path.Combine(appdir, "Language");
+            var langPath = Path.Combine(appdir, SettngCommons.LANGPATH);
             return Directory.GetFiles(langPath, "*.xaml", SearchOption.TopDirectoryOnly);
         }
 

@@ -34,7 +34,8 @@ namespace EvriNex.ViewModel
         #region メンバ
         private static readonly string[] MOUSE_KEYS = { SettingData.MOUSEELEM_LEFTS, SettingData.MOUSEELEM_LEFTD,
             SettingData.MOUSEELEM_WHEEL, SettingData.MOUSEELEM_4TH, SettingData.MOUSEELEM_5TH };
-        private static readonly string[] MOUSE_DEFAULTS = { "1", "5", "0", "3", "4" };
+        private static readonly string[] MOUSE_DEFAULTS = { MouseSetting.GES_PLAYPAUSE.ToString(), MouseSetting.GES_FULLWIN.ToString(),
+            MouseSetting.GES_NOTHING.ToString(), MouseSetting.GES_PREBLOCK.ToString(), MouseSetting.GES_NEXTBLOCK.ToString() };
 
         private XmlSettings settings;
         private bool bgFit;

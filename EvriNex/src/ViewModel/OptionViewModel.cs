@@ -231,27 +231,27 @@ namespace EvriNex.ViewModel
 
 			// Update defaults to true. The other defaults are the current property values. A
 			// stored value that cannot be parsed throws FormatException to the caller.
-			StartUpdate = Convert.ToBoolean(tbp_settings.GetSetting("Main", "Update", true.ToString()));
-			ViewFit = Convert.ToBoolean(tbp_settings.GetSetting("View", "BGFit", ViewFit.ToString()));
-			SeekView = Convert.ToBoolean(tbp_settings.GetSetting("View", "Seek", SeekView.ToString()));
-			Mouse01Index = Convert.ToInt32(tbp_settings.GetSetting("Mouse", "LeftS", Mouse01Index.ToString()));
-			Mouse02Index = Convert.ToInt32(tbp_settings.GetSetting("Mouse", "LeftD", Mouse02Index.ToString()));
-			Mouse03Index = Convert.ToInt32(tbp_settings.GetSetting("Mouse", "Wheel", Mouse03Index.ToString()));
-			Mouse04Index = Convert.ToInt32(tbp_settings.GetSetting("Mouse", "Side4Th", Mouse04Index.ToString()));
-			Mouse05Index = Convert.ToInt32(tbp_settings.GetSetting("Mouse", "Side5Th", Mouse05Index.ToString()));
+			StartUpdate = Convert.ToBoolean(tbp_settings.GetSetting(SettingData.MAINELEM_PLAYER, SettingData.PLAYELEM_UPDATE, true.ToString()));
+			ViewFit = Convert.ToBoolean(tbp_settings.GetSetting(SettingData.OPTELEM_VIEW, SettingData.VIEWELEM_BGFIT, ViewFit.ToString()));
+			SeekView = Convert.ToBoolean(tbp_settings.GetSetting(SettingData.OPTELEM_VIEW, SettingData.VIEWELEM_SEEK, SeekView.ToString()));
+			Mouse01Index = Convert.ToInt32(tbp_settings.GetSetting(SettingData.OPTELEM_MOUSE, SettingData.MOUSEELEM_LEFTS, Mouse01Index.ToString()));
+			Mouse02Index = Convert.ToInt32(tbp_settings.GetSetting(SettingData.OPTELEM_MOUSE, SettingData.MOUSEELEM_LEFTD, Mouse02Index.ToString()));
+			Mouse03Index = Convert.ToInt32(tbp_settings.GetSetting(SettingData.OPTELEM_MOUSE, SettingData.MOUSEELEM_WHEEL, Mouse03Index.ToString()));
+			Mouse04Index = Convert.ToInt32(tbp_settings.GetSetting(SettingData.OPTELEM_MOUSE, SettingData.MOUSEELEM_4TH, Mouse04Index.ToString()));
+			Mouse05Index = Convert.ToInt32(tbp_settings.GetSetting(SettingData.OPTELEM_MOUSE, SettingData.MOUSEELEM_5TH, Mouse05Index.ToString()));
 		}
 
 		public void OptionSave()
 		{
 			// Section and key names must stay identical to those read in OptionLoad.
-			tbp_settings.SetSetting("Main", "Update", StartUpdate.ToString());
-			tbp_settings.SetSetting("View", "BGFit", ViewFit.ToString());
-			tbp_settings.SetSetting("View", "Seek", SeekView.ToString());
-			tbp_settings.SetSetting("Mouse", "LeftS", Mouse01Index.ToString());
-			tbp_settings.SetSetting("Mouse", "LeftD", Mouse02Index.ToString());
-			tbp_settings.SetSetting("Mouse", "Wheel", Mouse03Index.ToString());
-			tbp_settings.SetSetting("Mouse", "Side4Th", Mouse04Index.ToString());
-			tbp_settings.SetSetting("Mouse", "Side5Th", Mouse05Index.ToString());
+			tbp_settings.SetSetting(SettingData.MAINELEM_PLAYER, SettingData.PLAYELEM_UPDATE, StartUpdate.ToString());
+			tbp_settings.SetSetting(SettingData.OPTELEM_VIEW, SettingData.VIEWELEM_BGFIT, ViewFit.ToString());
+			tbp_settings.SetSetting(SettingData.OPTELEM_VIEW, SettingData.VIEWELEM_SEEK, SeekView.ToString());
+			tbp_settings.SetSetting(SettingData.OPTELEM_MOUSE, SettingData.MOUSEELEM_LEFTS, Mouse01Index.ToString());
+			tbp_settings.SetSetting(SettingData.OPTELEM_MOUSE, SettingData.MOUSEELEM_LEFTD, Mouse02Index.ToString());
+			tbp_settings.SetSetting(SettingData.OPTELEM_MOUSE, SettingData.MOUSEELEM_WHEEL, Mouse03Index.ToString());
+			tbp_settings.SetSetting(SettingData.OPTELEM_MOUSE, SettingData.MOUSEELEM_4TH, Mouse04Index.ToString());
+			tbp_settings.SetSetting(SettingData.OPTELEM_MOUSE, SettingData.MOUSEELEM_5TH, Mouse05Index.ToString());
 
 			tbp_settings.SettingsSave();
 		}
@@ -546,7 +546,7 @@ namespace EvriNex.ViewModel
 
 			startInfo.UseShellExecute = true;
 			startInfo.Verb = "runas"; // indicates to elevate privileges
-			startInfo.Arguments = "AdminOption";
+			startInfo.Arguments = SettingData.AdminOption;
 			try
 			{
 				using (Process p = Process.Start(startInfo))

@@ -39,17 +39,17 @@ namespace EvriNex.ViewModel
             xmlDoc = new XDocument();
             xmlDoc.Declaration = new XDeclaration("1.0", "utf-8", "true");
 
-            XElement root = new XElement("EvriNex");
+            XElement root = new XElement(SettingData.ROOTELEM_TBP);
             {
-                XElement main = new XElement("Main",
-                    new XElement("Volume", 100), new XElement("Update", upd));
+                XElement main = new XElement(SettingData.MAINELEM_PLAYER,
+                    new XElement(SettingData.PLAYELEM_VOLUME, 100), new XElement(SettingData.PLAYELEM_UPDATE, upd));
 
-                XElement view = new XElement("View",
-                    new XElement("BGFit", bgFit), new XElement("Seek", seek));
+                XElement view = new XElement(SettingData.OPTELEM_VIEW,
+                    new XElement(SettingData.VIEWELEM_BGFIT, bgFit), new XElement(SettingData.VIEWELEM_SEEK, seek));
 
-                XElement mouse = new XElement("Mouse",
-                    new XElement("LeftS", 1), new XElement("LeftD", 5),
-                    new XElement("Wheel", 0), new XElement("Side4Th", 3), new XElement("Side5Th", 4));
+                XElement mouse = new XElement(SettingData.OPTELEM_MOUSE,
+                    new XElement(SettingData.MOUSEELEM_LEFTS, MouseSetting.GES_PLAYPAUSE), new XElement(SettingData.MOUSEELEM_LEFTD, MouseSetting.GES_FULLWIN),
+                    new XElement(SettingData.MOUSEELEM_WHEEL, MouseSetting.GES_NOTHING), new XElement(SettingData.MOUSEELEM_4TH, MouseSetting.GES_PREBLOCK), new XElement(SettingData.MOUSEELEM_5TH, MouseSetting.GES_NEXTBLOCK));
 
                 root.Add(main);
                 root.Add(view);
@@ -62,7 +62,7 @@ namespace EvriNex.ViewModel
         public bool SettingsLoad(tbpArgs args)
         {
             // 読み込みファイル
-            string rfPath = SettingManager.GetAppRoamingFile("settings.xml");
+            string rfPath = SettingManager.GetAppRoamingFile(SettingData.SETTINGS_XML);
             if (string.IsNullOrEmpty(rfPath))
             {
                 // didn't load file
@@ -80,9 +80,9 @@ namespace EvriNex.ViewModel
                     string bgFit = args.BackgroundFit ? bool.TrueString : bool.FalseString;
                     string seek = args.SeekPreview ? bool.TrueString : bool.FalseString;
                     string upd = args.UncheckUpdate ? bool.FalseString : bool.TrueString;
-                    SetSetting("View", "BGFit", bgFit);
-                    SetSetting("View", "Seek", seek);
-                    SetSetting("Main", "Update", upd);
+                    SetSetting(SettingData.OPTELEM_VIEW, SettingData.VIEWELEM_BGFIT, bgFit);
+                    SetSetting(SettingData.OPTELEM_VIEW, SettingData.VIEWELEM_SEEK, seek);
+                    SetSetting(SettingData.MAINELEM_PLAYER, SettingData.PLAYELEM_UPDATE, upd);
                     SettingsSave();
                 }
             }
@@ -161,7 +161,7 @@ namespace EvriNex.ViewModel
             if (xmlDoc != null)
             {
                 // XMLで出力
-                tbpSettings.RoamingOutput_XML("settings.xml", xmlDoc);
+                tbpSettings.RoamingOutput_XML(SettingData.SETTINGS_XML, xmlDoc);
 
                 return true;
             }

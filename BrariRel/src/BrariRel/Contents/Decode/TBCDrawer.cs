@@ -350,7 +350,7 @@ namespace BrariRel.Contents.Decode
             if (color.A != 255)
                 pcvalue = Color.FromArgb(255, color).ToArgb();
             if (!DrawerData.ColorPositionTable.ContainsKey(pcvalue))
-                return 224;
+                return DrawerData.CP_RAINBOW;
             return DrawerData.ColorPositionTable[pcvalue];
         }
 
